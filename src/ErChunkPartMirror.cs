@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ErChunkPartMirror : MonoBehaviour
+{
+    /// <summary>
+    /// Holds a replacement part object.
+    /// </summary>
+    public GameObject mirrorReplacementPart;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+public class ui_buy_bomb_press : MonoBehaviour {
+
+	void OnMouseDown() 
+	{
+	}
+}
