@@ -292,7 +292,7 @@ public class Achievement : MonoBehaviour {
 
     void OnDonkeyMount(ErController.MountType type, bool isMount)
     {
-        if (type == ErController.MountType.Donkey)
+        if (type == ErController.MountType.kLight)
         {
             if (isMount)
             {

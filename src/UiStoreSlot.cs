@@ -56,7 +56,7 @@ public class UiStoreSlot : MonoBehaviour
 		
 		bool isUpgrade = true, isInventory = false, isNoUpgrade = false;
 		
-		// For kSingleUse and kNoUpgrade items, upgrade stays 0, so their price is always taken
+		// For kSingleUse and kCharacter items, upgrade stays 0, so their price is always taken
 		// from index 0 of the cost arrays.
 		if (mItem.category == Item.Category.kSingleUse) {
 			foreach(GameObject go in upgradeLevels) { 
@@ -79,11 +79,11 @@ public class UiStoreSlot : MonoBehaviour
 					go.renderer.material.mainTexture = (ctr < upgrade) ? upgradeOnTexture : upgradeOffTexture;
 					ctr++;
 				}
-		} else if (mItem.category == Item.Category.kNoUpgrade) {
+		} else if (mItem.category == Item.Category.kCharacter) {
 			foreach(GameObject go in upgradeLevels) { 
 				go.SetActive(false);
 			}
-			// A kNoUpgrade item counts as owned once its count is positive, and then both prices
+			// A kCharacter item counts as owned once its count is positive, and then both prices
 			// show "Unlocked".
 			isNoUpgrade = User.sInstance.GetItemCount(mItem.name) > 0;
 			inventoryCount.gameObject.SetActive(false);
@@ -287,7 +287,7 @@ public class UiStoreSlot : MonoBehaviour
 		
 		// A consumable adds mItem.amount to the count. Otherwise the upgrade level is read before
 		// it is incremented, so the price charged is the cost of the level just bought.
-		if (mItem.category == Item.Category.kSingleUse || mItem.category == Item.Category.kNoUpgrade) {
+		if (mItem.category == Item.Category.kSingleUse || mItem.category == Item.Category.kCharacter) {
 			int count = User.sInstance.GetItemCount(mItem.name);
 			count += mItem.amount;
 			User.sInstance.SetItemCount(mItem.name,count);

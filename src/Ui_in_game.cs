@@ -368,7 +368,7 @@ public class Ui_in_game : MonoBehaviour
 
 	void OnMount(ErController.MountType type, bool isMount) {
 		if (isMount) {
-			if (type==ErController.MountType.kKong) { return; }
+			if (type==ErController.MountType.kHeavy) { return; }
 			powerUpMesh.renderer.material.mainTexture = powerUpTextureZero;
 		} else {
 			int count = int.Parse(itemInventoryCountDisplay.text);
