@@ -18,7 +18,7 @@ public class DebugUI : MonoBehaviour {
 
             GUI.Label(new Rect(x2 + 10.0f, x, 100.0f, 60.0f), "Level: " + User.sInstance.GetLevel());
             GUI.Label(new Rect(x2 + 120.0f, x, 100.0f, 60.0f), "Multiplier: " + User.sInstance.GetMultiplier());
-            GUI.Label(new Rect(x2 + 230.0f, x, 100.0f, 60.0f), "Grenades: " + User.sInstance.GetItemCount("Grenades"));
+            GUI.Label(new Rect(x2 + 230.0f, x, 100.0f, 60.0f), "Grenades: " + User.sInstance.GetItemCount("Grenade"));
             GUI.Label(new Rect(x2 + 340.0f, x, 100.0f, 60.0f), "Gems: " + User.sInstance.GetGems());
 
             x += 40;
@@ -30,16 +30,16 @@ public class DebugUI : MonoBehaviour {
 
             if (Achievement.sInstance)
             {
-                // Each achievement button shows only while its obscured pref key is absent.
-                if (!PlayerPrefsObscured.HasKey("mistrt0") && GUI.Button(new Rect(x2 + 100f, x, 80.0f, 80.0f), "Achieve 1"))
+                // Each achievement button shows only while its quest pref key is absent.
+                if (!PlayerPrefs.HasKey("mistrt0") && GUI.Button(new Rect(x2 + 100f, x, 80.0f, 80.0f), "Achieve 1"))
                 {
                     Achievement.sInstance.Achieve(0);
                 }
-                if (!PlayerPrefsObscured.HasKey("mistrt1") && GUI.Button(new Rect(x2 + 180f, x, 80.0f, 80.0f), "Achieve 2"))
+                if (!PlayerPrefs.HasKey("mistrt1") && GUI.Button(new Rect(x2 + 180f, x, 80.0f, 80.0f), "Achieve 2"))
                 {
                     Achievement.sInstance.Achieve(1);
                 }
-                if (!PlayerPrefsObscured.HasKey("mistrt2") && GUI.Button(new Rect(x2 + 260f, x, 80.0f, 80.0f), "Achieve 3"))
+                if (!PlayerPrefs.HasKey("mistrt2") && GUI.Button(new Rect(x2 + 260f, x, 80.0f, 80.0f), "Achieve 3"))
                 {
                     Achievement.sInstance.Achieve(2);
                 }

@@ -120,6 +120,7 @@ public class User : MonoBehaviour
 			bool bShowMessage = false;
 			
 			// have a score then save it
+			int ownCharacterId = PlayerPrefsObscured.GetInt("characterId", 0);
 			SetCharacterId(PlayerPrefsObscured.GetInt("errorScoreCid", 0));
 			
 			// The saved character id is set first, so the per-character high score goes to the
@@ -136,7 +137,7 @@ public class User : MonoBehaviour
 				bShowMessage = true;
 			}
 			
-			SetCharacterId(PlayerPrefsObscured.GetInt("characterId", 0));
+			SetCharacterId(ownCharacterId);
 			
 			// Recovered gems go to both the balance and the lifetime total, and the run counts as
 			// one game.

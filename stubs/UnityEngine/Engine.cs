@@ -248,6 +248,7 @@ namespace UnityEngine
 
         public static void Save()
         {
+            Dictionary<string, object> values = Values;
             string dir = System.IO.Path.GetDirectoryName(path);
             if (!string.IsNullOrEmpty(dir))
             {
@@ -260,7 +261,7 @@ namespace UnityEngine
                 foreach (string section in new[] { "int", "float", "string" })
                 {
                     w.WriteStartObject(section);
-                    foreach (KeyValuePair<string, object> p in Values)
+                    foreach (KeyValuePair<string, object> p in values)
                     {
                         if (section == "int" && p.Value is int) w.WriteNumber(p.Key, (int)p.Value);
                         else if (section == "float" && p.Value is float) w.WriteNumber(p.Key, (float)p.Value);

@@ -192,9 +192,17 @@ namespace UnityEngine
             {
                 return t;
             }
+            try
+            {
+                // The game's scripts are compiled into Assembly-CSharp, as in Unity.
+                Assembly.Load("Assembly-CSharp");
+            }
+            catch (System.IO.IOException)
+            {
+            }
             foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
             {
-                t = a.GetType(name, false);
+                t = a.GetType(name, false) ?? a.GetType("UnityEngine." + name, false);
                 if (t != null && typeof(Component).IsAssignableFrom(t))
                 {
                     break;
