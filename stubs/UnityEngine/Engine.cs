@@ -276,8 +276,8 @@ namespace UnityEngine
 
     public static class Debug
     {
-        // Host side: Debug.Log lines are printed only when verbose; warnings, errors and
-        // exceptions always go to standard error. Every line also reaches onLog.
+        // Host side: the log (messages, warnings, errors, exceptions) goes to standard error
+        // only when verbose, as a player sees no console; every line also reaches onLog.
         public static bool verbose;
         public static event Action<LogType, string> onLog;
 
@@ -287,7 +287,7 @@ namespace UnityEngine
             {
                 onLog(type, text);
             }
-            if (verbose || type != LogType.Log)
+            if (verbose)
             {
                 Console.Error.WriteLine(type + ": " + text);
             }

@@ -80,7 +80,8 @@ namespace UnityEngine
         static readonly List<Coroutine> sCoroutines = new List<Coroutine>();
         static readonly List<KeyValuePair<Object, float>> sDestroyQueue = new List<KeyValuePair<Object, float>>();
         static readonly List<KeyValuePair<string, AsyncOperation>> sLoads = new List<KeyValuePair<string, AsyncOperation>>();
-        static readonly Dictionary<string, MethodInfo> sMethods = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<Type, Dictionary<string, MethodInfo>> sMethods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
+        static readonly Dictionary<MethodInfo, int> sParamCounts = new Dictionary<MethodInfo, int>();
         static readonly Dictionary<string, Type> sScriptTypes = new Dictionary<string, Type>();
         internal static readonly Dictionary<Component, List<SceneRef>> sSceneRefs = new Dictionary<Component, List<SceneRef>>();
         static readonly List<KeyValuePair<Component, List<SceneRef>>> sPendingRefs = new List<KeyValuePair<Component, List<SceneRef>>>();
@@ -237,9 +238,14 @@ namespace UnityEngine
 
         internal static MethodInfo FindMethod(Type type, string name)
         {
-            string key = type.FullName + ":" + name;
+            Dictionary<string, MethodInfo> methods;
+            if (!sMethods.TryGetValue(type, out methods))
+            {
+                methods = new Dictionary<string, MethodInfo>();
+                sMethods[type] = methods;
+            }
             MethodInfo found;
-            if (sMethods.TryGetValue(key, out found))
+            if (methods.TryGetValue(name, out found))
             {
                 return found;
             }
@@ -258,8 +264,17 @@ namespace UnityEngine
                     break;
                 }
             }
-            sMethods[key] = found;
+            methods[name] = found;
+            if (found != null)
+            {
+                sParamCounts[found] = found.GetParameters().Length;
+            }
             return found;
+        }
+
+        internal static int ParamCount(MethodInfo m)
+        {
+            return sParamCounts[m];
         }
 
         static object Call(Component target, MethodInfo m, object[] args)
@@ -282,7 +297,7 @@ namespace UnityEngine
         static void Message(MonoBehaviour mb, string name)
         {
             MethodInfo m = FindMethod(mb.GetType(), name);
-            if (m != null && m.GetParameters().Length == 0)
+            if (m != null && ParamCount(m) == 0)
             {
                 object result = Call(mb, m, null);
                 IEnumerator routine = result as IEnumerator;
@@ -434,7 +449,7 @@ namespace UnityEngine
                 if (mb != null && mb.mStarted && Runs(mb))
                 {
                     MethodInfo m = FindMethod(mb.GetType(), name);
-                    if (m != null && m.GetParameters().Length == 0)
+                    if (m != null && ParamCount(m) == 0)
                     {
                         Call(mb, m, null);
                     }
@@ -596,7 +611,7 @@ namespace UnityEngine
                     mb.mInvokes.Remove(e);
                 }
                 MethodInfo m = FindMethod(mb.GetType(), e.method);
-                if (m == null || m.GetParameters().Length != 0)
+                if (m == null || ParamCount(m) != 0)
                 {
                     Debug.LogError("Trying to Invoke method: " + mb.GetType().Name + "." + e.method + " couldn't be called.");
                     continue;
