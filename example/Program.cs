@@ -159,14 +159,11 @@ public static class Program
     static void Tap(string what)
     {
         int n = 1;
-        string[] parts = what.Split(' ');
-        if (parts.Length > 1 && int.TryParse(parts[parts.Length - 1], out n))
+        int space = what.LastIndexOf(' ');
+        if (!Host.guiLabels.Contains("[" + what + "]") && HostView.Targets(what).Count == 0
+            && space > 0 && int.TryParse(what.Substring(space + 1), out n))
         {
-            what = what.Substring(0, what.LastIndexOf(' '));
-        }
-        else
-        {
-            n = 1;
+            what = what.Substring(0, space);
         }
         if (Host.guiLabels.Contains("[" + what + "]"))
         {
@@ -256,6 +253,11 @@ public static class HostView
 
     static bool Tappable(GameObject go)
     {
+        Collider collider = go.GetComponent<Collider>();
+        if (collider != null && !collider.enabled)
+        {
+            return false;
+        }
         foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
         {
             Type t = mb.GetType();

@@ -31,13 +31,41 @@ public static class Game
         return Path.Combine(Path.GetTempPath(), "er-prefs-" + Guid.NewGuid().ToString("N") + ".json");
     }
 
+    static readonly List<KeyValuePair<FieldInfo, object>> sInitialStatics = new List<KeyValuePair<FieldInfo, object>>();
+
+    // The statics of the game's scripts and of the plug-in stand-ins as a new process has them,
+    // kept before any test runs (a type initializer cannot be run again).
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void KeepInitialStatics()
+    {
+        foreach (Assembly assembly in new[] { typeof(User).Assembly, typeof(AndroidBridge).Assembly })
+        {
+            foreach (Type t in assembly.GetTypes())
+            {
+                if (t.Namespace == "UnityEngine" || t.IsGenericTypeDefinition)
+                {
+                    continue;
+                }
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!f.IsLiteral && !f.IsInitOnly)
+                    {
+                        sInitialStatics.Add(new KeyValuePair<FieldInfo, object>(f, f.GetValue(null)));
+                    }
+                }
+            }
+        }
+    }
+
     // A new start of the program: statics as a new process has them, the engine emptied, the
     // scenes registered and the first scene loaded.
     public static void Launch(string prefsFile = null)
     {
         Host.Reset();
-        FreshStatics(typeof(User).Assembly);
-        FreshStatics(typeof(AndroidBridge).Assembly);
+        foreach (KeyValuePair<FieldInfo, object> p in sInitialStatics)
+        {
+            p.Key.SetValue(null, p.Value is Array ? ((Array)p.Value).Clone() : p.Value);
+        }
         UnityEngine.Random.seed = 1;
         PlayerPrefs.path = prefsFile ?? NewPrefsFile();
         Errors.Clear();
@@ -45,33 +73,11 @@ public static class Game
         Host.Start();
     }
 
-    static void FreshStatics(Assembly assembly)
-    {
-        foreach (Type t in assembly.GetTypes())
-        {
-            if (t.Namespace == "UnityEngine" || t.IsGenericTypeDefinition)
-            {
-                continue;
-            }
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (!f.IsLiteral && !f.IsInitOnly)
-                {
-                    f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-                }
-            }
-            if (t.TypeInitializer != null)
-            {
-                t.TypeInitializer.Invoke(null, null);
-            }
-        }
-    }
-
     // Launches and waits for the title screen.
     public static void ToTitle(string prefsFile = null)
     {
         Launch(prefsFile);
-        RunUntil(() => UiManager.sInstance != null && UiManager.HasScreen("GuiTitle"), 15);
+        RunUntil(() => HostView.Targets("GuiTitle").Count > 0, 15);
     }
 
     // Launches, taps the title and waits for home.

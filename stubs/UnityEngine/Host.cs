@@ -103,15 +103,24 @@ namespace UnityEngine
             }
         }
 
-        // A finger down on the object and up again: OnMouseDown, a frame, OnMouseUp, a frame.
+        // A finger down on the object and up again: OnMouseDown, a frame, OnMouseUp, a frame. As
+        // in Unity, an object whose collider is disabled is not hit and gets no mouse messages.
         public static void Tap(GameObject target)
         {
+            Collider collider = target.GetComponent<Collider>();
+            bool hit = collider == null || collider.enabled;
             Vector2 center = new Vector2(Screen.width / 2, Screen.height / 2);
             SetMouse(center, true);
-            target.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+            if (hit)
+            {
+                target.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+            }
             Frame();
             SetMouse(center, false);
-            target.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+            if (hit)
+            {
+                target.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+            }
             Frame();
         }
 
