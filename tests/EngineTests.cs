@@ -199,4 +199,28 @@ public class EngineTests
         Assert.True(donkey.animation.IsPlaying("Donkey_Running"));
         donkey.SendMessage("NoSuchMessage", SendMessageOptions.DontRequireReceiver);
     }
+
+    [Fact]
+    public void TheMusicCrossFadesOverASecondAndARestartedFadeStopsTheOldOne()
+    {
+        Game.ToTitle();
+        MusicTrackManager music = MusicTrackManager.sInstance;
+        AudioSource menu = music.transform.FindChild("Menu").audio;
+        AudioSource game = music.transform.FindChild("Game").audio;
+        Host.Run(2.1f);
+        Assert.True(music.IsPlaying("Menu"));
+        Assert.Equal(0.5f, menu.volume, 3);
+
+        // Each step waits 0.02 s and adds a frame's time: at least a second, two at 60 frames.
+        music.FadeIn("Game");
+        Host.Run(1.0f);
+        Assert.InRange(game.volume, 0.1f, 0.4f);
+        Assert.InRange(menu.volume, 0.1f, 0.4f);
+        music.FadeIn("Menu");
+        Host.Run(2.1f);
+        Assert.True(music.IsPlaying("Menu"));
+        Assert.Equal(0.5f, menu.volume, 3);
+        Assert.False(game.isPlaying);
+        Assert.True(menu.isPlaying);
+    }
 }
