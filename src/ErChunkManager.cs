@@ -448,7 +448,7 @@ public class ErChunkManager : MonoBehaviour
                 part.transform.rotation = currentPart.rot;
                 part.transform.parent = attachTo.transform;
                 part.SetActive(true);
-                part.SendMessage("OnCreate", 0, SendMessageOptions.DontRequireReceiver);
+                part.SendMessage("OnCreate", 0.0f, SendMessageOptions.DontRequireReceiver);
                 freeList.Remove(part);
                 mUsedParts[currentPart.idx].Add(part);
             }
@@ -627,7 +627,7 @@ public class ErChunkManager : MonoBehaviour
                         }
                     }
                     part.SetActive(true);
-                    part.SendMessage("OnCreate", 0, SendMessageOptions.DontRequireReceiver);
+                    part.SendMessage("OnCreate", 0.0f, SendMessageOptions.DontRequireReceiver);
                     freeList.Remove(part);
                     mUsedParts[currentPart.idx].Add(part);
                 }

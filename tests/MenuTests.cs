@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -11,11 +9,6 @@ using Xunit;
 /// </summary>
 static class Menu
 {
-    public static void Launch(string prefs)
-    {
-        Game.Launch(prefs);
-    }
-
     public static string Prefs;
 
     // Starts the program (with a new preferences file unless one is given), waits for the title and
@@ -23,7 +16,7 @@ static class Menu
     public static void Home(string prefs = null)
     {
         Prefs = prefs ?? Game.NewPrefsFile();
-        Launch(Prefs);
+        Game.Launch(Prefs);
         Game.RunUntil(() => HostView.Targets("GuiTitle").Count > 0, 15);
         Game.Tap("GuiTitle");
         Game.RunUntil(() => HostView.Targets("stats").Count > 0, 3);
@@ -109,7 +102,7 @@ public class MenuTests
     [Fact]
     public void LogoIntroThenTitleThenHomeWithOptionsButton()
     {
-        Menu.Launch(Game.NewPrefsFile());
+        Game.Launch(Game.NewPrefsFile());
         Host.Run(3);
         Assert.NotNull(GameObject.Find("LogoAnimation"));
         Assert.Equal("", Menu.Screens());
