@@ -1,11 +1,11 @@
 // Stand-in for the Google Play in-app billing plug-in (GoogleIAB / GoogleIABManager) that the
 // game calls. This is a plain stand-in written from the game's calls, not that product's code.
-// It behaves like a device without a store: billing reports as supported, the inventory is empty
-// and every purchase fails. Only a test can make a purchase succeed, through
-// GoogleIABManager.purchaseSucceeded.
+// It behaves like a device without a store: billing reports as supported (on the next frame, as
+// the device's service answers later), the inventory is empty and every purchase fails.
 
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 public class GooglePurchase
 {
@@ -37,9 +37,20 @@ public static class GoogleIAB
 {
     public const string NoStoreError = "Billing unavailable: this device has no store (response: 3)";
 
+    sealed class LaterAnswer : MonoBehaviour
+    {
+        void Update()
+        {
+            Destroy(gameObject);
+            GoogleIABManager.raiseBillingSupported();
+        }
+    }
+
     public static void init(string publicKey)
     {
-        GoogleIABManager.raiseBillingSupported();
+        GameObject answer = new GameObject("GoogleIAB");
+        UnityEngine.Object.DontDestroyOnLoad(answer);
+        answer.AddComponent<LaterAnswer>();
     }
 
     public static void queryInventory(string[] skus)
@@ -65,17 +76,6 @@ public static class GoogleIABManager
     public static event Action<string> queryInventoryFailedEvent;
     public static event Action<GooglePurchase> purchaseSucceededEvent;
     public static event Action<string> purchaseFailedEvent;
-
-    // The store's answer that a purchase went through. Nothing in the stand-in calls this: it is
-    // for a test to call.
-    public static void purchaseSucceeded(GooglePurchase purchase)
-    {
-        Action<GooglePurchase> handler = purchaseSucceededEvent;
-        if (handler != null)
-        {
-            handler(purchase);
-        }
-    }
 
     internal static void raiseBillingSupported()
     {

@@ -10,14 +10,6 @@ namespace UnityEngine
 #pragma warning disable CS8981 // the name is Unity's, lower case as it is there
     public struct jvalue
     {
-        public bool z;
-        public sbyte b;
-        public char c;
-        public short s;
-        public int i;
-        public long j;
-        public float f;
-        public double d;
         public IntPtr l;
     }
 #pragma warning restore CS8981
@@ -67,53 +59,10 @@ namespace UnityEngine
             return IntPtr.Zero;
         }
 
-        // One jvalue per argument; plain values are copied in, Java objects have no reference here
-        // and stay IntPtr.Zero.
+        // One empty jvalue per argument: there is no Java side to read them.
         public static jvalue[] CreateJNIArgArray(object[] args)
         {
-            if (args == null)
-            {
-                return new jvalue[0];
-            }
-
-            jvalue[] result = new jvalue[args.Length];
-            for (int n = 0; n < args.Length; ++n)
-            {
-                object arg = args[n];
-                if (arg is bool)
-                {
-                    result[n].z = (bool)arg;
-                }
-                else if (arg is sbyte)
-                {
-                    result[n].b = (sbyte)arg;
-                }
-                else if (arg is char)
-                {
-                    result[n].c = (char)arg;
-                }
-                else if (arg is short)
-                {
-                    result[n].s = (short)arg;
-                }
-                else if (arg is int)
-                {
-                    result[n].i = (int)arg;
-                }
-                else if (arg is long)
-                {
-                    result[n].j = (long)arg;
-                }
-                else if (arg is float)
-                {
-                    result[n].f = (float)arg;
-                }
-                else if (arg is double)
-                {
-                    result[n].d = (double)arg;
-                }
-            }
-            return result;
+            return new jvalue[args == null ? 0 : args.Length];
         }
     }
 
