@@ -8,17 +8,13 @@ using System.Text.Json;
 namespace UnityEngine
 {
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Menu = 319 }
+    public enum KeyCode { None = 0, Escape = 27 }
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     public static class Time
@@ -26,7 +22,6 @@ namespace UnityEngine
         internal static float sFrameTime;
         internal static float sFixedTime;
         internal static float sDeltaTime;
-        internal static float sRealtime;
         internal static bool sInFixed;
         static float sTimeScale = 1.0f;
 
@@ -34,9 +29,6 @@ namespace UnityEngine
 
         public static float time { get { return sInFixed ? sFixedTime : sFrameTime; } }
         public static float deltaTime { get { return sInFixed ? fixedDeltaTime : sDeltaTime; } }
-        public static float fixedTime { get { return sFixedTime; } }
-        public static float realtimeSinceStartup { get { return sRealtime; } }
-        public static int frameCount { get { return Runtime.sFrameCount; } }
 
         public static float timeScale
         {
@@ -46,7 +38,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            sFrameTime = sFixedTime = sDeltaTime = sRealtime = 0.0f;
+            sFrameTime = sFixedTime = sDeltaTime = 0.0f;
             sInFixed = false;
             sTimeScale = 1.0f;
         }
@@ -65,7 +57,6 @@ namespace UnityEngine
         public static int targetFrameRate = -1;
 
         public static bool isEditor { get { return false; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static int loadedLevel { get { return Host.SceneIndex(sLoadedLevelName); } }
         public static string loadedLevelName { get { return sLoadedLevelName; } }
@@ -136,16 +127,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button)
         {
             return button == 0 && sMouseUp;
-        }
-
-        public static bool GetKey(KeyCode key)
-        {
-            return sKeysHeld.Contains(key);
-        }
-
-        public static bool GetKeyDown(KeyCode key)
-        {
-            return sKeysHeld.Contains(key) && !sKeysWere.Contains(key);
         }
 
         public static bool GetKeyUp(KeyCode key)

@@ -9,8 +9,6 @@ namespace UnityEngine
 {
     public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
     public enum AnimationBlendMode { Blend, Additive }
-    public enum QueueMode { CompleteOthers, PlayNow }
-    public enum PlayMode { StopSameLayer, StopAll }
     public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     public class AnimationClip : Object
@@ -32,12 +30,6 @@ namespace UnityEngine
         public bool enabled;
 
         public float length { get { return clip.length; } }
-
-        public float normalizedTime
-        {
-            get { return time / length; }
-            set { time = value * length; }
-        }
 
         internal bool Loops { get { return wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong || wrapMode == WrapMode.ClampForever; } }
 
@@ -91,11 +83,6 @@ namespace UnityEngine
             mStates.Add(new AnimationState { name = newName, clip = clip, wrapMode = clip.wrapMode != WrapMode.Default ? clip.wrapMode : wrapMode });
         }
 
-        public int GetClipCount()
-        {
-            return mStates.Count;
-        }
-
         public bool isPlaying
         {
             get { return mStates.Exists(s => s.Playing); }
@@ -134,15 +121,15 @@ namespace UnityEngine
             Play(animation);
         }
 
-        public AnimationState CrossFadeQueued(string animation, float fadeLength = 0.3f, QueueMode queue = QueueMode.CompleteOthers)
+        public AnimationState CrossFadeQueued(string animation, float fadeLength = 0.3f)
         {
-            return PlayQueued(animation, queue);
+            return PlayQueued(animation);
         }
 
-        public AnimationState PlayQueued(string animation, QueueMode queue = QueueMode.CompleteOthers)
+        public AnimationState PlayQueued(string animation)
         {
             AnimationState state = this[animation];
-            if (queue == QueueMode.PlayNow || !mStates.Exists(s => s.Playing && s.layer == state.layer))
+            if (!mStates.Exists(s => s.Playing && s.layer == state.layer))
             {
                 Play(animation);
             }
@@ -236,7 +223,6 @@ namespace UnityEngine
 
     public class AudioListener : Behaviour
     {
-        public static float volume = 1.0f;
     }
 
     public class AudioSource : Behaviour
@@ -265,11 +251,6 @@ namespace UnityEngine
         {
             mPlaying = false;
             time = 0.0f;
-        }
-
-        public void Pause()
-        {
-            mPlaying = false;
         }
 
         public void PlayOneShot(AudioClip clip, float volumeScale = 1.0f)
@@ -315,10 +296,6 @@ namespace UnityEngine
         public int height;
     }
 
-    public class Texture2D : Texture
-    {
-    }
-
     public class RenderTexture : Texture
     {
         RenderTexture()
@@ -361,11 +338,6 @@ namespace UnityEngine
             sGlobals[propertyName] = value;
         }
 
-        public static float GetGlobalFloat(string propertyName)
-        {
-            float v;
-            return sGlobals.TryGetValue(propertyName, out v) ? v : 0.0f;
-        }
     }
 
     public class Material : Object
@@ -401,12 +373,6 @@ namespace UnityEngine
             set { SetTexture("_MainTex", value); }
         }
 
-        public Vector2 mainTextureOffset
-        {
-            get { return GetTextureOffset("_MainTex"); }
-            set { SetTextureOffset("_MainTex", value); }
-        }
-
         public void SetTexture(string propertyName, Texture texture)
         {
             mTextures[propertyName] = texture;
@@ -434,11 +400,6 @@ namespace UnityEngine
             mFloats[propertyName] = value;
         }
 
-        public float GetFloat(string propertyName)
-        {
-            float v;
-            return mFloats.TryGetValue(propertyName, out v) ? v : 0.0f;
-        }
     }
 
     public class Renderer : Component
@@ -527,8 +488,6 @@ namespace UnityEngine
     {
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public RenderTexture targetTexture;
-        public float depth;
-        public float fieldOfView = 60.0f;
 
         public static Camera main
         {
@@ -580,8 +539,6 @@ namespace UnityEngine
             base.CopyFrom(source, remap);
             Camera c = (Camera)source;
             clearFlags = c.clearFlags;
-            depth = c.depth;
-            fieldOfView = c.fieldOfView;
         }
     }
 

@@ -9,7 +9,6 @@ namespace UnityEngine
 {
     public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-    public enum Space { World, Self }
 
     [AttributeUsage(AttributeTargets.Class)] public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
     [AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
@@ -314,19 +313,9 @@ namespace UnityEngine
             Runtime.SendMessage(this, methodName, value, true, options);
         }
 
-        public bool CompareTag(string value)
-        {
-            return tag == value;
-        }
-
         public static GameObject Find(string name)
         {
             return Runtime.FindGameObject(name, false);
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
         }
 
         public static GameObject FindGameObjectWithTag(string tag)
@@ -405,11 +394,6 @@ namespace UnityEngine
         public T[] GetComponents<T>() where T : Component
         {
             return mGameObject.GetComponents<T>();
-        }
-
-        public bool CompareTag(string value)
-        {
-            return mGameObject.tag == value;
         }
 
         public void SendMessage(string methodName)
@@ -558,11 +542,6 @@ namespace UnityEngine
                 c.mDone = true;
             }
         }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 
     public class Transform : Component, IEnumerable
@@ -601,12 +580,6 @@ namespace UnityEngine
         {
             get { return rotation.eulerAngles; }
             set { rotation = Quaternion.Euler(value); }
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get { return mLocalRotation.eulerAngles; }
-            set { mLocalRotation = Quaternion.Euler(value); }
         }
 
         public Vector3 forward { get { return rotation * Vector3.forward; } }
@@ -704,43 +677,22 @@ namespace UnityEngine
 
         public void Translate(Vector3 translation)
         {
-            Translate(translation, Space.Self);
-        }
-
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            position += relativeTo == Space.Self ? rotation * translation : translation;
+            position += rotation * translation;
         }
 
         public void Rotate(Vector3 eulerAngles)
         {
-            Rotate(eulerAngles, Space.Self);
-        }
-
-        public void Rotate(Vector3 eulerAngles, Space relativeTo)
-        {
-            Quaternion q = Quaternion.Euler(eulerAngles);
-            rotation = relativeTo == Space.Self ? rotation * q : q * rotation;
+            rotation = rotation * Quaternion.Euler(eulerAngles);
         }
 
         public void Rotate(float xAngle, float yAngle, float zAngle)
         {
-            Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
+            Rotate(new Vector3(xAngle, yAngle, zAngle));
         }
 
         public void Rotate(Vector3 axis, float angle)
         {
             rotation = rotation * Quaternion.AngleAxis(angle, axis);
-        }
-
-        public Vector3 TransformPoint(Vector3 point)
-        {
-            return position + rotation * point;
-        }
-
-        public Vector3 InverseTransformPoint(Vector3 point)
-        {
-            return Quaternion.Inverse(rotation) * (point - position);
         }
 
         public IEnumerator GetEnumerator()

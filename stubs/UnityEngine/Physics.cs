@@ -19,21 +19,14 @@ namespace UnityEngine
         public Vector3 point { get; internal set; }
         public Vector3 normal { get; internal set; }
         public float distance { get; internal set; }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
     }
 
     public class ControllerColliderHit
     {
-        public CharacterController controller { get; internal set; }
         public Collider collider { get; internal set; }
         public Vector3 point { get; internal set; }
         public Vector3 normal { get; internal set; }
-        public Vector3 moveDirection { get; internal set; }
-        public float moveLength { get; internal set; }
         public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
-        public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
     }
 
     public class Collider : Component
@@ -110,29 +103,11 @@ namespace UnityEngine
         }
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f;
-
-        internal override Vector3 LocalCenter { get { return center; } }
-        internal override Vector3 LocalExtents { get { return Vector3.one * radius; } }
-
-        internal override void CopyFrom(Component source, Func<object, object> remap)
-        {
-            base.CopyFrom(source, remap);
-            center = ((SphereCollider)source).center;
-            radius = ((SphereCollider)source).radius;
-        }
-    }
-
     public class CharacterController : Collider
     {
         public float height = 2.0f;
         public float radius = 0.5f;
         public Vector3 center;
-        public float slopeLimit = 45.0f;
-        public float stepOffset = 0.3f;
         bool mGrounded;
 
         internal override Vector3 LocalCenter { get { return center; } }
@@ -196,8 +171,7 @@ namespace UnityEngine
                     point[axis] = sign > 0 ? after.max[axis] : after.min[axis];
                     hits.Add(new ControllerColliderHit
                     {
-                        controller = this, collider = hitCollider, normal = normal, point = point,
-                        moveDirection = motion.normalized, moveLength = motion.magnitude
+                        collider = hitCollider, normal = normal, point = point
                     });
                     flags |= axis == 1 ? (sign < 0 ? CollisionFlags.Below : CollisionFlags.Above) : CollisionFlags.Sides;
                 }
@@ -230,7 +204,6 @@ namespace UnityEngine
         public bool isKinematic;
         public Vector3 velocity;
         public Vector3 angularVelocity;
-        public float drag;
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
@@ -280,14 +253,12 @@ namespace UnityEngine
             isKinematic = r.isKinematic;
             velocity = r.velocity;
             angularVelocity = r.angularVelocity;
-            drag = r.drag;
         }
     }
 
     public static class Physics
     {
         public static Vector3 gravity = new Vector3(0.0f, -9.81f, 0.0f);
-        public const int DefaultRaycastLayers = ~(1 << 2);
         static readonly HashSet<long> sContacts = new HashSet<long>();
         static readonly Dictionary<long, KeyValuePair<Collider, Collider>> sPairs = new Dictionary<long, KeyValuePair<Collider, Collider>>();
 
@@ -393,11 +364,6 @@ namespace UnityEngine
                 hitInfo = new RaycastHit { collider = c, distance = d, point = p, normal = -ray.direction };
             }
             return found;
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance)
-        {
-            return Raycast(origin, direction, out hitInfo, distance, DefaultRaycastLayers);
         }
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask)

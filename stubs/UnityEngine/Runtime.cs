@@ -26,10 +26,6 @@ namespace UnityEngine
     {
     }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour mOwner;
@@ -45,8 +41,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1.0f : 0.0f; } }
-        public bool allowSceneActivation = true;
     }
 
     internal static class Runtime
@@ -973,7 +967,6 @@ namespace UnityEngine
             }
             Time.sInFixed = false;
             Time.sDeltaTime = scaled;
-            Time.sRealtime += dt;
             Input.BeginFrame();
             RunStarts();
             RunPhase("Update");
