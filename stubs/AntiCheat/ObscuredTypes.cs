@@ -32,11 +32,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
             return new ObscuredInt(value.mValue + 1);
         }
 
-        public static ObscuredInt operator --(ObscuredInt value)
-        {
-            return new ObscuredInt(value.mValue - 1);
-        }
-
         public bool Equals(ObscuredInt other)
         {
             return mValue == other.mValue;
@@ -80,16 +75,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public static implicit operator float(ObscuredFloat value)
         {
             return value.mValue;
-        }
-
-        public static ObscuredFloat operator ++(ObscuredFloat value)
-        {
-            return new ObscuredFloat(value.mValue + 1.0f);
-        }
-
-        public static ObscuredFloat operator --(ObscuredFloat value)
-        {
-            return new ObscuredFloat(value.mValue - 1.0f);
         }
 
         public bool Equals(ObscuredFloat other)

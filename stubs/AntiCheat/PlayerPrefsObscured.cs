@@ -9,11 +9,9 @@ namespace CodeStage.AntiCheat
 {
     public static class PlayerPrefsObscured
     {
-        public const string KeyPrefix = "obscured.";
-
         private static string StoredKey(string key)
         {
-            return KeyPrefix + key;
+            return "obscured." + key;
         }
 
         public static bool HasKey(string key)

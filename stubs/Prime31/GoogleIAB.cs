@@ -11,32 +11,16 @@ public class GooglePurchase
 {
     public string productId;
     public string developerPayload;
-    public string orderId;
-    public string purchaseToken;
-
-    public override string ToString()
-    {
-        return "GooglePurchase(" + productId + ", order " + orderId + ")";
-    }
 }
 
 public class GoogleSkuInfo
 {
     public string productId;
     public string price;
-    public string title;
-    public string description;
-
-    public override string ToString()
-    {
-        return "GoogleSkuInfo(" + productId + ", " + price + ")";
-    }
 }
 
 public static class GoogleIAB
 {
-    public const string NoStoreError = "Billing unavailable: this device has no store (response: 3)";
-
     sealed class LaterAnswer : MonoBehaviour
     {
         void Update()
@@ -60,7 +44,7 @@ public static class GoogleIAB
 
     public static void purchaseProduct(string sku, string developerPayload)
     {
-        GoogleIABManager.raisePurchaseFailed(NoStoreError);
+        GoogleIABManager.raisePurchaseFailed("Billing unavailable: this device has no store (response: 3)");
     }
 
     public static void consumeProduct(string sku)

@@ -8,19 +8,7 @@ using System.Collections.Generic;
 
 public enum GPGToastPlacement
 {
-    TOP,
-    BOTTOM,
-    LEFT,
-    RIGHT,
-    CENTER,
-    TOP_LEFT,
-    TOP_CENTER,
-    TOP_RIGHT,
-    CENTER_LEFT,
-    CENTER_RIGHT,
-    BOTTOM_LEFT,
-    BOTTOM_CENTER,
-    BOTTOM_RIGHT
+    BOTTOM_CENTER
 }
 
 public enum GPGLeaderboardTimeScope
@@ -35,13 +23,10 @@ public class GPGScore
     public long rank;
     public string formattedScore;
     public string displayName;
-    public long value;
 }
 
 public static class PlayGameServices
 {
-    public const string SignInUnavailable = "sign-in unavailable";
-
     public static void enableDebugLog(bool shouldEnable)
     {
     }
@@ -56,7 +41,7 @@ public static class PlayGameServices
 
     public static void authenticate()
     {
-        GPGManager.raiseAuthenticationFailed(SignInUnavailable);
+        GPGManager.raiseAuthenticationFailed("sign-in unavailable");
     }
 
     public static bool isSignedIn()

@@ -33,7 +33,6 @@ public class Sound
 public class So : MonoBehaviour
 {
     public const string MuteKey = "muteSfx";
-    public const string ObjectName = "So.und";
 
     private static So sInstance;
 
@@ -46,7 +45,7 @@ public class So : MonoBehaviour
         {
             if (sInstance == null)
             {
-                GameObject go = new GameObject(ObjectName);
+                GameObject go = new GameObject("So.und");
                 DontDestroyOnLoad(go);
                 So kit = go.AddComponent<So>();
                 kit.mIsMute = PlayerPrefs.GetInt(MuteKey, 0) == 1;
