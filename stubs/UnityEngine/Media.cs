@@ -205,11 +205,7 @@ namespace UnityEngine
         internal override void CopyFrom(Component source, Func<object, object> remap)
         {
             base.CopyFrom(source, remap);
-            Animation a = (Animation)source;
-            clip = a.clip;
-            playAutomatically = a.playAutomatically;
-            wrapMode = a.wrapMode;
-            foreach (AnimationState s in a.mStates)
+            foreach (AnimationState s in ((Animation)source).mStates)
             {
                 mStates.Add(new AnimationState { name = s.name, clip = s.clip, speed = s.speed, weight = s.weight, layer = s.layer, wrapMode = s.wrapMode, blendMode = s.blendMode });
             }
@@ -275,18 +271,6 @@ namespace UnityEngine
                     Stop();
                 }
             }
-        }
-
-        internal override void CopyFrom(Component source, Func<object, object> remap)
-        {
-            base.CopyFrom(source, remap);
-            AudioSource a = (AudioSource)source;
-            clip = a.clip;
-            volume = a.volume;
-            pitch = a.pitch;
-            mute = a.mute;
-            loop = a.loop;
-            playOnAwake = a.playOnAwake;
         }
     }
 
@@ -449,12 +433,6 @@ namespace UnityEngine
     {
         public string text = string.Empty;
         public Color color = Color.white;
-
-        internal override void CopyFrom(Component source, Func<object, object> remap)
-        {
-            text = ((TextMesh)source).text;
-            color = ((TextMesh)source).color;
-        }
     }
 
     public class GUITexture : Behaviour
@@ -462,26 +440,11 @@ namespace UnityEngine
         public Color color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
         public Rect pixelInset;
         public Texture texture;
-
-        internal override void CopyFrom(Component source, Func<object, object> remap)
-        {
-            base.CopyFrom(source, remap);
-            GUITexture g = (GUITexture)source;
-            color = g.color;
-            pixelInset = g.pixelInset;
-            texture = g.texture;
-        }
     }
 
     public class GUIText : Behaviour
     {
         public string text = string.Empty;
-
-        internal override void CopyFrom(Component source, Func<object, object> remap)
-        {
-            base.CopyFrom(source, remap);
-            text = ((GUIText)source).text;
-        }
     }
 
     public class Camera : Behaviour
@@ -532,13 +495,6 @@ namespace UnityEngine
 
         public void Render()
         {
-        }
-
-        internal override void CopyFrom(Component source, Func<object, object> remap)
-        {
-            base.CopyFrom(source, remap);
-            Camera c = (Camera)source;
-            clearFlags = c.clearFlags;
         }
     }
 
@@ -605,12 +561,6 @@ namespace UnityEngine
                     mPlaying = false;
                 }
             }
-        }
-
-        internal override void CopyFrom(Component source, Func<object, object> remap)
-        {
-            duration = ((ParticleSystem)source).duration;
-            loop = ((ParticleSystem)source).loop;
         }
     }
 

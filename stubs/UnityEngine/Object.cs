@@ -416,8 +416,8 @@ namespace UnityEngine
             mGameObject.SendMessage(methodName, value, options);
         }
 
-        // Copies the engine component's own state into a clone (Instantiate); scripts are copied
-        // field by field instead.
+        // Copies the component's private state into a clone (Instantiate); the serialized fields
+        // are copied field by field.
         internal virtual void CopyFrom(Component source, Func<object, object> remap)
         {
         }
@@ -705,7 +705,6 @@ namespace UnityEngine
             Transform t = (Transform)source;
             mLocalPosition = t.mLocalPosition;
             mLocalRotation = t.mLocalRotation;
-            localScale = t.localScale;
         }
     }
 }

@@ -81,9 +81,7 @@ namespace UnityEngine
 
         internal override void CopyFrom(Component source, Func<object, object> remap)
         {
-            Collider c = (Collider)source;
-            mEnabled = c.mEnabled;
-            isTrigger = c.isTrigger;
+            mEnabled = ((Collider)source).mEnabled;
         }
     }
 
@@ -94,13 +92,6 @@ namespace UnityEngine
 
         internal override Vector3 LocalCenter { get { return center; } }
         internal override Vector3 LocalExtents { get { return size * 0.5f; } }
-
-        internal override void CopyFrom(Component source, Func<object, object> remap)
-        {
-            base.CopyFrom(source, remap);
-            center = ((BoxCollider)source).center;
-            size = ((BoxCollider)source).size;
-        }
     }
 
     public class CharacterController : Collider
@@ -186,15 +177,6 @@ namespace UnityEngine
             }
             return flags;
         }
-
-        internal override void CopyFrom(Component source, Func<object, object> remap)
-        {
-            base.CopyFrom(source, remap);
-            CharacterController c = (CharacterController)source;
-            height = c.height;
-            radius = c.radius;
-            center = c.center;
-        }
     }
 
     public class Rigidbody : Component
@@ -243,16 +225,6 @@ namespace UnityEngine
             {
                 transform.rotation = Quaternion.AngleAxis(angularVelocity.magnitude * dt * Mathf.Rad2Deg, angularVelocity.normalized) * transform.rotation;
             }
-        }
-
-        internal override void CopyFrom(Component source, Func<object, object> remap)
-        {
-            Rigidbody r = (Rigidbody)source;
-            mass = r.mass;
-            useGravity = r.useGravity;
-            isKinematic = r.isKinematic;
-            velocity = r.velocity;
-            angularVelocity = r.angularVelocity;
         }
     }
 

@@ -804,15 +804,8 @@ namespace UnityEngine
                         continue;
                     }
                     Component dst = (Component)pair.Value;
-                    if (src is MonoBehaviour)
-                    {
-                        ((Behaviour)dst).mEnabledRaw = ((Behaviour)src).mEnabledRaw;
-                        Serialization.CopyFields(src, dst, remap);
-                    }
-                    else
-                    {
-                        dst.CopyFrom(src, remap);
-                    }
+                    Serialization.CopyFields(src, dst, remap);
+                    dst.CopyFrom(src, remap);
                     List<SceneRef> refs;
                     if (sSceneRefs.TryGetValue(src, out refs))
                     {
