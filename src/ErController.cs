@@ -1652,6 +1652,7 @@ public class ErController : MonoBehaviour
 
         FlurryAnalytics.sInstance.EndEvent("Run", lDict);
 
+        User.onItemCount -= OnItemCount;
         mIsCrashed = false;
         mIsGroundCrash = false;
         UiManager.RemoveScreen("GuiInGame");

@@ -143,7 +143,7 @@ public class MenuTests
         Menu.Home();
         Game.Tap("Right");
         Game.Tap("unlock");
-        Assert.Equal("Purchase|How would you like to pay?|BUY for $0.99|Cancel|BUY for 1000 coins", Menu.Alert());
+        Assert.Equal("Purchase|How would you like to pay?|BUY for $0. 99|Cancel|BUY for 1000 coins", Menu.Alert());
         Game.Answer("BUY for 1000 coins");
         Assert.Equal(1, User.sInstance.GetItemCount("Character1"));
         Assert.Equal(1000, User.sInstance.GetGems());
@@ -158,8 +158,8 @@ public class MenuTests
         Menu.Home();
         Game.Tap("Left");
         Game.Tap("unlock");
-        Assert.Equal("Not enough coins|You need 5000 coins to buy this.|BUY for $1.99|Cancel", Menu.Alert());
-        Game.Answer("BUY for $1.99");
+        Assert.Equal("Not enough coins|You need 5000 coins to buy this.|BUY for $1. 99|Cancel", Menu.Alert());
+        Game.Answer("BUY for $1. 99");
         Assert.StartsWith("Purchase Failed|Reason: ", Menu.Alert());
         Game.Answer("Continue");
         Assert.Equal(0, User.sInstance.GetItemCount("Character2"));
@@ -279,7 +279,7 @@ public class MenuTests
         Assert.Empty(HostView.Targets("expand"));
         Game.Tap("coins");
         Assert.Equal("Bones and packs", Game.Text("CoinScroll/Divider"));
-        Assert.Empty(UnityEngine.Object.FindObjectsOfType(typeof(UiCoinStoreSlot)));
+        Assert.Equal(6, UnityEngine.Object.FindObjectsOfType(typeof(UiCoinStoreSlot)).Length);
         Game.Tap("items");
         Assert.Null(Game.Text("ui_store(Clone)/HelpPage"));
         Assert.Equal(11, HostView.Targets("expand").Count);
@@ -292,19 +292,29 @@ public class MenuTests
     }
 
     [Fact]
-    public void AfterARefusedPurchaseTheShopStillSells()
+    public void TheCoinsTabListsTheStoresProductsAndARefusedPurchaseLeavesTheShopSelling()
     {
         Menu.Home();
-        Game.Tap("Left");
+        Game.Tap("Right");
         Game.Tap("unlock");
-        Game.Answer("BUY for $1.99");
-        Game.Answer("Continue");
+        Game.Answer("BUY for 1000 coins");
         Game.Tap("shop");
-        Menu.TapRow("Donkey", "BuyCoins");
-        Assert.Equal(4, User.sInstance.GetItemCount("Donkey"));
-        Assert.Equal(1700, User.sInstance.GetGems());
-        Game.Tap("exit");
-        Assert.Equal("GuiHome,GuiOptions", Menu.Screens());
+        Game.Tap("coins");
+        List<string> rows = new List<string>();
+        foreach (UiCoinStoreSlot slot in UnityEngine.Object.FindObjectsOfType(typeof(UiCoinStoreSlot)))
+        {
+            rows.Add(slot.description.text + " " + (Menu.Shown(slot.price) ?? Menu.Shown(slot.unlocked)));
+        }
+        Assert.Equal(new[] { "100 Grenades $0. 99", "3 Medpacks $0. 99", "20 Bones $1. 99", "60 Bones $4. 99", "Doc Unlocked", "Tank $1. 99" }, rows);
+
+        Game.Tap("buy");
+        Assert.StartsWith("Purchase Failed|Reason: ", Menu.Alert());
+        Game.Answer("Continue");
+        Assert.Equal(200, User.sInstance.GetItemCount("Grenade"));
+        Game.Tap("items");
+        Menu.TapRow("25 Grenades", "BuyCoins");
+        Assert.Equal(225, User.sInstance.GetItemCount("Grenade"));
+        Assert.Equal(750, User.sInstance.GetGems());
     }
 
     [Fact]

@@ -328,7 +328,7 @@ public class RunTests
     }
 
     [Fact]
-    public void ContinueSpendsMedpacksAndResumesAndWhenShortTheStoreCannotSellThem()
+    public void ContinueSpendsMedpacksAndResumesAndWhenShortARefusedPurchaseEndsTheRun()
     {
         ErController player = Play();
         User.sInstance.SetItemCount("Medpack", 1);
@@ -351,11 +351,15 @@ public class RunTests
         CrashAtTheEdge();
         Host.Run(1);
         Game.Tap("continue");
-        Assert.Equal("Store Error", AndroidBridge.CurrentAlert[0]);
-        Assert.Equal("Medpack not available", AndroidBridge.CurrentAlert[1]);
+        Assert.StartsWith("Purchase Failed|Reason: ", string.Join("|", AndroidBridge.CurrentAlert));
+        Assert.Contains("medpack_01", AndroidBridge.CurrentAlert[1]);
         Game.Answer("Continue");
         Assert.Equal(new[] { "GuiResults" }, HostView.Screens().ToArray());
-        Assert.Equal(0, User.sInstance.GetItemCount("Medpack"));
+        Game.Tap("shop");
+        Menu.TapRow("Medpack", "BuyCoins");
+        Assert.Equal(1, User.sInstance.GetItemCount("Medpack"));
+        Assert.False(player.GetIsRunning());
+        Assert.Equal(1, Stats.GetMedpacks());
     }
 
     [Fact]

@@ -1,7 +1,8 @@
 // Stand-in for the Google Play in-app billing plug-in (GoogleIAB / GoogleIABManager) that the
 // game calls. This is a plain stand-in written from the game's calls, not that product's code.
-// It behaves like a device without a store: billing reports as supported (on the next frame, as
-// the device's service answers later), the inventory is empty and every purchase fails.
+// It behaves like a store where nothing is paid: billing reports as supported (on the next frame,
+// as the device's service answers later), the inventory lists the products below with their
+// prices and no purchases (nothing is owned), and every purchase is refused.
 
 using System;
 using System.Collections.Generic;
@@ -37,14 +38,33 @@ public static class GoogleIAB
         answer.AddComponent<LaterAnswer>();
     }
 
+    // The store's listing of this app's products: id (in the store's form) and price.
+    static readonly Dictionary<string, string> sListing = new Dictionary<string, string>
+    {
+        { "ammo_01", "$0.99" },
+        { "medpack_01", "$0.99" },
+        { "cash_01", "$1.99" },
+        { "cash_02", "$4.99" },
+        { "character1", "$0.99" },
+        { "character2", "$1.99" },
+    };
+
     public static void queryInventory(string[] skus)
     {
-        GoogleIABManager.raiseQueryInventorySucceeded(new List<GooglePurchase>(), new List<GoogleSkuInfo>());
+        List<GoogleSkuInfo> listed = new List<GoogleSkuInfo>();
+        foreach (string sku in skus)
+        {
+            if (sListing.ContainsKey(sku))
+            {
+                listed.Add(new GoogleSkuInfo { productId = sku, price = sListing[sku] });
+            }
+        }
+        GoogleIABManager.raiseQueryInventorySucceeded(new List<GooglePurchase>(), listed);
     }
 
     public static void purchaseProduct(string sku, string developerPayload)
     {
-        GoogleIABManager.raisePurchaseFailed("Billing unavailable: this device has no store (response: 3)");
+        GoogleIABManager.raisePurchaseFailed("the payment for " + sku + " was not made (unpaid)");
     }
 
     public static void consumeProduct(string sku)
