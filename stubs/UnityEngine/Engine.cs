@@ -138,6 +138,10 @@ namespace UnityEngine
         {
             sMouseDown = sMouseHeld && !sMouseWas;
             sMouseUp = !sMouseHeld && sMouseWas;
+            // The host's finger is also the first touch: Began on its first frame, Moved while it
+            // is down, Ended on the frame it lifts.
+            TouchPhase phase = sMouseDown ? TouchPhase.Began : sMouseUp ? TouchPhase.Ended : TouchPhase.Moved;
+            sTouches = sMouseHeld || sMouseWas ? new[] { new Touch { position = sMouse, phase = phase } } : new Touch[0];
         }
 
         internal static void EndFrame()
