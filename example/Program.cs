@@ -92,10 +92,7 @@ public static class Program
                 Host.Run(0.2f);
                 break;
             case "back":
-                Host.SetKey(KeyCode.Escape, true);
-                Host.Frame();
-                Host.SetKey(KeyCode.Escape, false);
-                Host.Frame();
+                Host.Back();
                 break;
             case "answer":
                 if (!AndroidBridge.ClickAlertButton(rest))

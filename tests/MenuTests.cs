@@ -399,16 +399,22 @@ public class MenuTests
     }
 
     [Fact]
-    public void BackKeyShowsTheExitAlertNoResumesYesQuits()
+    public void BackKeyShowsTheExitAlertNoResumesYesQuitsAndAnOpenAlertTakesIt()
     {
         Menu.Home();
+        Game.Tap("Right");
+        Game.Tap("unlock");
+        Host.Back();
+        Assert.Equal("Purchase|How would you like to pay?|BUY for $0.99|Cancel|BUY for 1000 coins", Menu.Alert());
+        Assert.Equal(1.0f, Time.timeScale);
+        Game.Answer("Cancel");
+        Assert.Null(Menu.Alert());
+        Assert.Equal(0, User.sInstance.GetItemCount("Character1"));
+        Assert.Equal(2000, User.sInstance.GetGems());
         Game.Tap("shop");
         foreach (string answer in new[] { "No", "Yes" })
         {
-            Host.SetKey(KeyCode.Escape, true);
-            Host.Frame();
-            Host.SetKey(KeyCode.Escape, false);
-            Host.Frame();
+            Host.Back();
             Assert.Equal("Exit Game|Do you really want to close the game?|Yes|No", Menu.Alert());
             Assert.Equal(0.0f, Time.timeScale);
             Game.Answer(answer);

@@ -91,16 +91,17 @@ namespace UnityEngine
             Input.sMouseHeld = held;
         }
 
-        public static void SetKey(KeyCode key, bool held)
+        // The device's back key, down for a frame and up. An open native alert takes it, as the
+        // device's dialog does, so the game does not hear it then.
+        public static void Back()
         {
-            if (held)
+            if (AndroidBridge.CurrentAlert == null)
             {
-                Input.sKeysHeld.Add(key);
+                Input.sKeysHeld.Add(KeyCode.Escape);
             }
-            else
-            {
-                Input.sKeysHeld.Remove(key);
-            }
+            Frame();
+            Input.sKeysHeld.Remove(KeyCode.Escape);
+            Frame();
         }
 
         // A finger down on the object and up again: OnMouseDown, a frame, OnMouseUp, a frame. As
