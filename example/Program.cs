@@ -144,7 +144,7 @@ public static class Program
                 Application.Quit();
                 break;
             case "help":
-                Console.WriteLine("commands: wait SECONDS | tap NAME [N] | swipe left|right|up|down | touch | back | answer LABEL |"
+                Console.WriteLine("commands: wait SECONDS | tap NAME [N] | swipe left|right|up|down [NAME] | touch | back | answer LABEL |"
                     + " screens | texts | buttons | gui | stats | progress | dev | quit");
                 break;
             default:
@@ -178,11 +178,13 @@ public static class Program
         Host.Run(0.6f);
     }
 
-    static void Swipe(string direction)
+    // A swipe, started on the named object if a name follows the direction.
+    static void Swipe(string what)
     {
-        Vector2 center = new Vector2(Screen.width / 2, Screen.height / 2);
+        string[] words = what.Split(new[] { ' ' }, 2);
+        List<GameObject> targets = words.Length > 1 ? HostView.Targets(words[1]) : new List<GameObject> { null };
         Vector2 offset;
-        switch (direction)
+        switch (words[0])
         {
             case "left": offset = new Vector2(-150, 0); break;
             case "right": offset = new Vector2(150, 0); break;
@@ -190,7 +192,12 @@ public static class Program
             case "down": offset = new Vector2(0, -150); break;
             default: Console.WriteLine("swipe left, right, up or down"); return;
         }
-        Host.Swipe(center, center + offset);
+        if (targets.Count == 0)
+        {
+            Console.WriteLine("nothing to swipe named '" + words[1] + "'");
+            return;
+        }
+        Host.Swipe(offset, targets[0]);
     }
 }
 

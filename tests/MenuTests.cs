@@ -131,6 +131,14 @@ public class MenuTests
         Host.Run(1);
         Game.Tap("Left");
         Assert.Equal(2, User.sInstance.GetCharacterId());
+        Host.Run(1);
+        Host.Swipe(new Vector2(-150, 0), HostView.Targets("CharacterSelector")[0]);
+        Assert.Equal(0, User.sInstance.GetCharacterId());
+        Assert.Single(HostView.Targets("play"));
+        Host.Run(1);
+        Host.Swipe(new Vector2(150, 0), HostView.Targets("CharacterSelector")[0]);
+        Assert.Equal(2, User.sInstance.GetCharacterId());
+        Assert.Single(HostView.Targets("unlock"));
 
         Menu.Restart();
         Assert.Equal(2, User.sInstance.GetCharacterId());

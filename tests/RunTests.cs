@@ -70,12 +70,11 @@ public class RunTests
 
     static void Swipe(string direction, int times = 1)
     {
-        Vector2 center = new Vector2(Screen.width / 2, Screen.height / 2);
         Vector2 offset = direction == "left" ? new Vector2(-150, 0) : direction == "right" ? new Vector2(150, 0)
             : direction == "up" ? new Vector2(0, 150) : new Vector2(0, -150);
         for (int i = 0; i < times; i++)
         {
-            Host.Swipe(center, center + offset);
+            Host.Swipe(offset);
             Host.Run(0.2f);
         }
     }

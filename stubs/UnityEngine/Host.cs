@@ -104,37 +104,41 @@ namespace UnityEngine
             Frame();
         }
 
-        // A finger down on the object and up again: OnMouseDown, a frame, OnMouseUp, a frame. As
-        // in Unity, an object whose collider is disabled is not hit and gets no mouse messages.
+        // A finger down on the object and up again: OnMouseDown, a frame, OnMouseUp, a frame.
         public static void Tap(GameObject target)
         {
-            Collider collider = target.GetComponent<Collider>();
-            bool hit = collider == null || collider.enabled;
             Vector2 center = new Vector2(Screen.width / 2, Screen.height / 2);
-            SetMouse(center, true);
-            if (hit)
+            Drag(new[] { center }, target);
+        }
+
+        // A drag from the middle of the screen by offset over three frames, then the finger is
+        // lifted; started on a target, it gets OnMouseDown and OnMouseUp as a tap does.
+        public static void Swipe(Vector2 offset, GameObject target = null)
+        {
+            Vector2 center = new Vector2(Screen.width / 2, Screen.height / 2);
+            Drag(new[] { center, center + offset * 0.5f, center + offset }, target);
+        }
+
+        // The finger held a frame at each point, then lifted a frame. As in Unity, an object whose
+        // collider is disabled is not hit and gets no mouse messages.
+        static void Drag(Vector2[] points, GameObject target)
+        {
+            Collider collider = target == null ? null : target.GetComponent<Collider>();
+            bool hit = target != null && (collider == null || collider.enabled);
+            for (int i = 0; i < points.Length; i++)
             {
-                target.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+                SetMouse(points[i], true);
+                if (hit && i == 0)
+                {
+                    target.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+                }
+                Frame();
             }
-            Frame();
-            SetMouse(center, false);
+            SetMouse(points[points.Length - 1], false);
             if (hit)
             {
                 target.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
             }
-            Frame();
-        }
-
-        // A drag from one point to another over three frames, then the finger is lifted.
-        public static void Swipe(Vector2 from, Vector2 to)
-        {
-            SetMouse(from, true);
-            Frame();
-            SetMouse((from + to) * 0.5f, true);
-            Frame();
-            SetMouse(to, true);
-            Frame();
-            SetMouse(to, false);
             Frame();
         }
 
