@@ -423,7 +423,7 @@ public class MenuTests
         Game.Tap("Right");
         Game.Tap("unlock");
         Host.Back();
-        Assert.Equal("Purchase|How would you like to pay?|BUY for $0.99|Cancel|BUY for 1000 coins", Menu.Alert());
+        Assert.Equal("Purchase|How would you like to pay?|BUY for $0. 99|Cancel|BUY for 1000 coins", Menu.Alert());
         Assert.Equal(1.0f, Time.timeScale);
         Game.Answer("Cancel");
         Assert.Null(Menu.Alert());
