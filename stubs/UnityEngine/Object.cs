@@ -507,7 +507,7 @@ namespace UnityEngine
             MethodInfo m = Runtime.FindMethod(GetType(), methodName);
             if (m == null)
             {
-                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
+                Debug.LogError("StartCoroutine: " + GetType().Name + " has no method " + methodName);
                 return null;
             }
             object[] args = m.GetParameters().Length == 0 ? null : new object[] { value };

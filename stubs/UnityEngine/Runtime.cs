@@ -607,7 +607,7 @@ namespace UnityEngine
                 MethodInfo m = FindMethod(mb.GetType(), e.method);
                 if (m == null || ParamCount(m) != 0)
                 {
-                    Debug.LogError("Trying to Invoke method: " + mb.GetType().Name + "." + e.method + " couldn't be called.");
+                    Debug.LogError("Invoke: " + mb.GetType().Name + " has no method " + e.method + " without parameters");
                     continue;
                 }
                 Call(mb, m, null);
@@ -624,7 +624,7 @@ namespace UnityEngine
             }
             if (!mb.mGameObject.activeInHierarchy || mb.mDestroyed)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
+                Debug.LogError("StartCoroutine: '" + mb.name + "' is inactive, so nothing starts");
                 return null;
             }
             Coroutine c = new Coroutine { mOwner = mb, mRoutine = routine, mMethod = method };
@@ -751,11 +751,11 @@ namespace UnityEngine
                 }
                 else if (!hasValue)
                 {
-                    Debug.LogError("Failed to call function " + name + " of class " + mb.GetType().Name + ". Calling function " + name + " with no parameters but the function requires 1.");
+                    Debug.LogError("SendMessage: " + mb.GetType().Name + "." + name + " takes an argument and none was given");
                 }
                 else if (value != null && !ps[0].ParameterType.IsInstanceOfType(value))
                 {
-                    Debug.LogError("Failed to call function " + name + " of class " + mb.GetType().Name + ": the argument is a " + value.GetType().Name + ", the function takes a " + ps[0].ParameterType.Name + ".");
+                    Debug.LogError("SendMessage: " + mb.GetType().Name + "." + name + " takes a " + ps[0].ParameterType.Name + ", not a " + value.GetType().Name);
                 }
                 else
                 {
@@ -764,7 +764,7 @@ namespace UnityEngine
             }
             if (!received && options == SendMessageOptions.RequireReceiver)
             {
-                Debug.LogError("SendMessage " + name + " has no receiver!");
+                Debug.LogError("SendMessage: nothing on '" + go.name + "' has a method " + name);
             }
         }
 
@@ -774,7 +774,7 @@ namespace UnityEngine
         {
             if (original == null)
             {
-                throw new ArgumentException("The Object you want to instantiate is null.");
+                throw new ArgumentException("Instantiate: no object given");
             }
             GameObject source = original as GameObject;
             if (source == null && original is Component)
@@ -903,7 +903,7 @@ namespace UnityEngine
             string[] objects = Host.SceneObjects(scene);
             if (objects == null)
             {
-                Debug.LogError("Level '" + scene + "' couldn't be loaded because it has not been added to the build settings.");
+                Debug.LogError("LoadLevel: the host has no scene '" + scene + "'");
                 return;
             }
             if (!additive)
