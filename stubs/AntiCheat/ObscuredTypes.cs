@@ -8,7 +8,7 @@ using System;
 namespace CodeStage.AntiCheat.ObscuredTypes
 {
     [Serializable]
-    public struct ObscuredInt : IEquatable<ObscuredInt>
+    public struct ObscuredInt
     {
         private int mValue;
 
@@ -31,34 +31,10 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         {
             return new ObscuredInt(value.mValue + 1);
         }
-
-        public bool Equals(ObscuredInt other)
-        {
-            return mValue == other.mValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            if (obj is ObscuredInt)
-            {
-                return Equals((ObscuredInt)obj);
-            }
-            return false;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
-        }
     }
 
     [Serializable]
-    public struct ObscuredFloat : IEquatable<ObscuredFloat>
+    public struct ObscuredFloat
     {
         private float mValue;
 
@@ -75,30 +51,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public static implicit operator float(ObscuredFloat value)
         {
             return value.mValue;
-        }
-
-        public bool Equals(ObscuredFloat other)
-        {
-            return mValue.Equals(other.mValue);
-        }
-
-        public override bool Equals(object obj)
-        {
-            if (obj is ObscuredFloat)
-            {
-                return Equals((ObscuredFloat)obj);
-            }
-            return false;
-        }
-
-        public override int GetHashCode()
-        {
-            return mValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return mValue.ToString();
         }
     }
 }

@@ -10,7 +10,6 @@ namespace UnityEngine
 #pragma warning disable CS8981 // the name is Unity's, lower case as it is there
     public struct jvalue
     {
-        public IntPtr l;
     }
 #pragma warning restore CS8981
 

@@ -109,11 +109,6 @@ namespace UnityEngine
         public static int touchCount { get { return sTouches.Length; } }
         public static Touch[] touches { get { return (Touch[])sTouches.Clone(); } }
 
-        public static Touch GetTouch(int index)
-        {
-            return sTouches[index];
-        }
-
         public static bool GetMouseButton(int button)
         {
             return button == 0 && sMouseHeld;
@@ -157,8 +152,8 @@ namespace UnityEngine
         }
     }
 
-    // Kept in a JSON file; the path is a setting (PlayerPrefs.path, or the PLAYERPREFS_PATH
-    // environment variable), so tests can use a file of their own. Written on Save() and on quit.
+    // Kept in a JSON file; the path is a setting (PlayerPrefs.path), so tests can use a file of
+    // their own. Written on Save() and on quit.
     public static class PlayerPrefs
     {
         static Dictionary<string, object> sValues;
@@ -170,11 +165,7 @@ namespace UnityEngine
             {
                 if (sPath == null)
                 {
-                    sPath = Environment.GetEnvironmentVariable("PLAYERPREFS_PATH");
-                    if (string.IsNullOrEmpty(sPath))
-                    {
-                        sPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "EndlessRunner", "playerprefs.json");
-                    }
+                    sPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "EndlessRunner", "playerprefs.json");
                 }
                 return sPath;
             }
@@ -312,7 +303,7 @@ namespace UnityEngine
 
         public static AsyncOperation UnloadUnusedAssets()
         {
-            return new AsyncOperation { isDone = true };
+            return new AsyncOperation();
         }
     }
 }

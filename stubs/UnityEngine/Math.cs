@@ -465,8 +465,6 @@ namespace UnityEngine
             this.b = b;
             this.a = a;
         }
-
-        public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
     }
 
     public struct Rect
@@ -607,7 +605,6 @@ namespace UnityEngine
     {
         private int mMask;
 
-        private static readonly object sLock = new object();
         private static readonly string[] sNames = CreateNames();
 
         private static string[] CreateNames()
@@ -639,22 +636,19 @@ namespace UnityEngine
             {
                 return -1;
             }
-            lock (sLock)
+            for (int i = 0; i < 32; i++)
             {
-                for (int i = 0; i < 32; i++)
+                if (sNames[i] == layerName)
                 {
-                    if (sNames[i] == layerName)
-                    {
-                        return i;
-                    }
+                    return i;
                 }
-                for (int i = 8; i < 32; i++)
+            }
+            for (int i = 8; i < 32; i++)
+            {
+                if (sNames[i] == null)
                 {
-                    if (sNames[i] == null)
-                    {
-                        sNames[i] = layerName;
-                        return i;
-                    }
+                    sNames[i] = layerName;
+                    return i;
                 }
             }
             return -1;
@@ -666,16 +660,12 @@ namespace UnityEngine
             {
                 return "";
             }
-            lock (sLock)
-            {
-                return sNames[layer] ?? "";
-            }
+            return sNames[layer] ?? "";
         }
     }
 
     public static class Random
     {
-        private static readonly object sLock = new object();
         private static int sSeed = Environment.TickCount;
         private static System.Random sRng = new System.Random(sSeed);
 
@@ -684,11 +674,8 @@ namespace UnityEngine
             get { return sSeed; }
             set
             {
-                lock (sLock)
-                {
-                    sSeed = value;
-                    sRng = new System.Random(value);
-                }
+                sSeed = value;
+                sRng = new System.Random(value);
             }
         }
 
@@ -696,10 +683,7 @@ namespace UnityEngine
         {
             get
             {
-                lock (sLock)
-                {
-                    return (float)sRng.NextDouble();
-                }
+                return (float)sRng.NextDouble();
             }
         }
 
@@ -714,10 +698,7 @@ namespace UnityEngine
             {
                 return min;
             }
-            lock (sLock)
-            {
-                return sRng.Next(min, max);
-            }
+            return sRng.Next(min, max);
         }
 
         public static Vector3 onUnitSphere

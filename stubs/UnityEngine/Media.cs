@@ -226,7 +226,6 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1.0f;
         public float pitch = 1.0f;
-        public bool mute;
         public bool loop;
         public bool playOnAwake = true;
         public float time;
@@ -327,7 +326,6 @@ namespace UnityEngine
     public class Material : Object
     {
         public Shader shader;
-        public Color color = Color.white;
         readonly Dictionary<string, Texture> mTextures = new Dictionary<string, Texture>();
         readonly Dictionary<string, Vector2> mOffsets = new Dictionary<string, Vector2>();
         readonly Dictionary<string, float> mFloats = new Dictionary<string, float>();
@@ -345,7 +343,6 @@ namespace UnityEngine
         {
             name = source.name;
             shader = source.shader;
-            color = source.color;
             foreach (KeyValuePair<string, Texture> p in source.mTextures) mTextures[p.Key] = p.Value;
             foreach (KeyValuePair<string, Vector2> p in source.mOffsets) mOffsets[p.Key] = p.Value;
             foreach (KeyValuePair<string, float> p in source.mFloats) mFloats[p.Key] = p.Value;
@@ -398,12 +395,6 @@ namespace UnityEngine
             set { mEnabled = value; }
         }
 
-        public Material sharedMaterial
-        {
-            get { return mInstance ?? mShared; }
-            set { mShared = value; mInstance = null; }
-        }
-
         public Material material
         {
             get
@@ -432,7 +423,6 @@ namespace UnityEngine
     public class TextMesh : Component
     {
         public string text = string.Empty;
-        public Color color = Color.white;
     }
 
     public class GUITexture : Behaviour

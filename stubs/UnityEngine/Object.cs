@@ -487,11 +487,6 @@ namespace UnityEngine
             mInvokes.RemoveAll(e => e.method == methodName);
         }
 
-        public bool IsInvoking(string methodName)
-        {
-            return mInvokes.Exists(e => e.method == methodName);
-        }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             return Runtime.StartCoroutine(this, routine, null);
@@ -534,14 +529,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine c in mCoroutines)
-            {
-                c.mDone = true;
-            }
-        }
     }
 
     public class Transform : Component, IEnumerable
@@ -550,7 +537,6 @@ namespace UnityEngine
         internal readonly List<Transform> mChildren = new List<Transform>();
         Vector3 mLocalPosition;
         Quaternion mLocalRotation = Quaternion.identity;
-        public Vector3 localScale = Vector3.one;
 
         public Vector3 localPosition
         {

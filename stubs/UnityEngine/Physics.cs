@@ -8,8 +8,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-
     [Flags]
     public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 
@@ -181,32 +179,25 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public float mass = 1.0f;
         public bool useGravity = true;
         public bool isKinematic;
         public Vector3 velocity;
         public Vector3 angularVelocity;
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            if (isKinematic)
-            {
-                return;
-            }
-            switch (mode)
-            {
-                case ForceMode.Force: velocity += force / mass * Time.fixedDeltaTime; break;
-                case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
-                case ForceMode.Impulse: velocity += force / mass; break;
-                default: velocity += force; break;
-            }
-        }
-
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
+        // A force over one physics step on a body of mass 1 (the scripts only push this way).
+        public void AddForce(Vector3 force)
         {
             if (!isKinematic)
             {
-                angularVelocity += mode == ForceMode.Force ? torque / mass * Time.fixedDeltaTime : torque;
+                velocity += force * Time.fixedDeltaTime;
+            }
+        }
+
+        public void AddTorque(Vector3 torque)
+        {
+            if (!isKinematic)
+            {
+                angularVelocity += torque * Time.fixedDeltaTime;
             }
         }
 

@@ -40,7 +40,6 @@ namespace UnityEngine
 
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone { get; internal set; }
     }
 
     internal static class Runtime
@@ -982,10 +981,6 @@ namespace UnityEngine
             {
                 sLoads.Remove(load);
                 LoadScene(load.Key, load.Value != null);
-                if (load.Value != null)
-                {
-                    load.Value.isDone = true;
-                }
             }
             Input.EndFrame();
         }
