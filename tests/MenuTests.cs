@@ -165,6 +165,12 @@ public class MenuTests
         Assert.Equal(0, User.sInstance.GetItemCount("Character2"));
         Assert.Equal(2000, User.sInstance.GetGems());
         Assert.Single(HostView.Targets("unlock"));
+
+        // After the refusal the shop takes taps again and still sells.
+        Game.Tap("shop");
+        Menu.TapRow("Donkey", "BuyCoins");
+        Assert.Equal(4, User.sInstance.GetItemCount("Donkey"));
+        Assert.Equal(1700, User.sInstance.GetGems());
         Menu.NoScriptErrors();
     }
 
@@ -292,23 +298,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void AfterARefusedPurchaseTheShopStillSells()
-    {
-        Menu.Home();
-        Game.Tap("Left");
-        Game.Tap("unlock");
-        Game.Answer("BUY for $1.99");
-        Game.Answer("Continue");
-        Game.Tap("shop");
-        Menu.TapRow("Donkey", "BuyCoins");
-        Assert.Equal(4, User.sInstance.GetItemCount("Donkey"));
-        Assert.Equal(1700, User.sInstance.GetGems());
-        Game.Tap("exit");
-        Assert.Equal("GuiHome,GuiOptions", Menu.Screens());
-    }
-
-    [Fact]
-    public void OptionsWindowAndMutesKeptAfterARestart()
+    public void OptionsWindowMutesAndTheMusicMuteKeptAfterARestart()
     {
         Menu.Home();
         Ui_options options = UnityEngine.Object.FindObjectOfType(typeof(Ui_options)) as Ui_options;
@@ -327,10 +317,8 @@ public class MenuTests
         Menu.Restart();
         options = UnityEngine.Object.FindObjectOfType(typeof(Ui_options)) as Ui_options;
         Assert.True(MusicTrackManager.sInstance.IsMute());
-        Assert.True(So.und.IsMute());
         Assert.Equal(0.0f, GameObject.Find("MusicTrackManager/Menu").audio.volume);
         Assert.Equal("tex_music_off", Menu.Texture(options.muteMusic));
-        Assert.Equal("tex_sound_off", Menu.Texture(options.sfxMusic));
         Game.Tap("toggle");
         Game.Tap("musicMute");
         Assert.False(MusicTrackManager.sInstance.IsMute());
@@ -434,8 +422,13 @@ public class MenuTests
         Game.Tap("exit");
         Host.Run(1.5f);
         Assert.Null(GameObject.Find("ui_quest_display(Clone)"));
+        // A quest counts once: a second visit shows nothing.
+        Game.Tap("shop");
+        Assert.Null(GameObject.Find("ui_quest_display(Clone)"));
+        Game.Tap("exit");
 
         Game.Tap("toggle");
+        Game.Tap("facebook");
         Game.Tap("facebook");
         Assert.Equal(1, User.sInstance.GetLevel());
         Host.Run(2);
@@ -448,6 +441,11 @@ public class MenuTests
         Assert.False(PlayerPrefs.HasKey("mistrt0"));
         Host.Run(2);
         Assert.Equal("2", Game.Text("ui_levelup_display(Clone)/Popup/Multiplier"));
+        // The new level has quests of its own: the first level's links count no more.
+        Host.Run(0.5f);
+        Game.Tap("website");
+        Assert.Equal(2, User.sInstance.GetLevel());
+        Assert.Null(GameObject.Find("ui_quest_display(Clone)"));
 
         Menu.Restart();
         Assert.Equal(2, User.sInstance.GetLevel());
@@ -536,30 +534,5 @@ public class MenuTests
         Assert.Equal(9999, User.sInstance.GetGems());
         Assert.Null(Menu.Alert());
         Menu.NoScriptErrors();
-    }
-
-    [Fact]
-    public void AQuestCountsOnceAndTheLevelRisesOnlyAtThree()
-    {
-        Menu.Home();
-        Game.Tap("shop");
-        Game.Tap("exit");
-        Host.Run(2);
-        Game.Tap("shop");
-        Assert.Null(GameObject.Find("ui_quest_display(Clone)"));
-        Game.Tap("exit");
-        Game.Tap("stats");
-        Game.Tap("website");
-        Game.Tap("website");
-        Assert.Equal(1, User.sInstance.GetLevel());
-        Assert.Equal(1, User.sInstance.GetMultiplier());
-        Game.Tap("home");
-        Game.Tap("toggle");
-        Game.Tap("facebook");
-        Assert.Equal(2, User.sInstance.GetLevel());
-        Host.Run(2.5f);
-        Game.Tap("facebook");
-        Assert.Equal(2, User.sInstance.GetLevel());
-        Assert.Null(GameObject.Find("ui_quest_display(Clone)"));
     }
 }

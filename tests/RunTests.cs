@@ -512,6 +512,18 @@ public class RunTests
         Host.Run(1);
         Assert.Null(AndroidBridge.CurrentAlert);
         Assert.Equal(1, User.sInstance.GetTotalGames());
+
+        // A run that reaches the results takes its checkpoint away, and no more are made.
+        Game.Tap("GuiTitle");
+        Game.RunUntil(() => HostView.Targets("play").Count > 0, 3);
+        Game.Tap("play");
+        Game.RunUntil(() => Player != null && Player.GetIsRunning(), 10);
+        WaitCrash();
+        Assert.True(PlayerPrefsObscured.HasKey("errorScore"));
+        Crash();
+        Assert.False(PlayerPrefsObscured.HasKey("errorScore"));
+        Host.Run(3.5f);
+        Assert.False(PlayerPrefsObscured.HasKey("errorScore"));
     }
 
     [Fact]
