@@ -108,31 +108,19 @@ public static class Program
                 Console.WriteLine("Screens: " + string.Join(", ", HostView.Screens()));
                 break;
             case "texts":
-                foreach (string text in HostView.Texts())
-                {
-                    Console.WriteLine("  " + text);
-                }
+                PrintLines(HostView.Texts());
                 break;
             case "buttons":
-                foreach (string button in HostView.Buttons())
-                {
-                    Console.WriteLine("  " + button);
-                }
+                PrintLines(HostView.Buttons());
                 break;
             case "gui":
                 Console.WriteLine("GUI: " + string.Join("  ", Host.guiLabels));
                 break;
             case "stats":
-                foreach (string s in HostView.RunStats())
-                {
-                    Console.WriteLine("  " + s);
-                }
+                PrintLines(HostView.RunStats());
                 break;
             case "progress":
-                foreach (string s in HostView.Progress())
-                {
-                    Console.WriteLine("  " + s);
-                }
+                PrintLines(HostView.Progress());
                 break;
             case "dev":
                 DebugUI panel = UnityEngine.Object.FindObjectOfType(typeof(DebugUI)) as DebugUI;
@@ -153,6 +141,14 @@ public static class Program
             default:
                 Console.WriteLine("unknown command '" + words[0] + "' (try help)");
                 break;
+        }
+    }
+
+    static void PrintLines(List<string> lines)
+    {
+        foreach (string line in lines)
+        {
+            Console.WriteLine("  " + line);
         }
     }
 
