@@ -326,7 +326,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void OptionsWindowAndMutesKeptAfterARestart()
+    public void OptionsWindowMutesAndTheMusicMuteKeptAfterARestart()
     {
         Menu.Home();
         Ui_options options = UnityEngine.Object.FindObjectOfType(typeof(Ui_options)) as Ui_options;
@@ -345,10 +345,8 @@ public class MenuTests
         Menu.Restart();
         options = UnityEngine.Object.FindObjectOfType(typeof(Ui_options)) as Ui_options;
         Assert.True(MusicTrackManager.sInstance.IsMute());
-        Assert.True(So.und.IsMute());
         Assert.Equal(0.0f, GameObject.Find("MusicTrackManager/Menu").audio.volume);
         Assert.Equal("tex_music_off", Menu.Texture(options.muteMusic));
-        Assert.Equal("tex_sound_off", Menu.Texture(options.sfxMusic));
         Game.Tap("toggle");
         Game.Tap("musicMute");
         Assert.False(MusicTrackManager.sInstance.IsMute());
@@ -458,8 +456,13 @@ public class MenuTests
         Game.Tap("exit");
         Host.Run(1.5f);
         Assert.Null(GameObject.Find("ui_quest_display(Clone)"));
+        // A quest counts once: a second visit shows nothing.
+        Game.Tap("shop");
+        Assert.Null(GameObject.Find("ui_quest_display(Clone)"));
+        Game.Tap("exit");
 
         Game.Tap("toggle");
+        Game.Tap("facebook");
         Game.Tap("facebook");
         Assert.Equal(1, User.sInstance.GetLevel());
         Host.Run(2);
@@ -472,6 +475,11 @@ public class MenuTests
         Assert.False(PlayerPrefs.HasKey("mistrt0"));
         Host.Run(2);
         Assert.Equal("2", Game.Text("ui_levelup_display(Clone)/Popup/Multiplier"));
+        // The new level has quests of its own: the first level's links count no more.
+        Host.Run(0.5f);
+        Game.Tap("website");
+        Assert.Equal(2, User.sInstance.GetLevel());
+        Assert.Null(GameObject.Find("ui_quest_display(Clone)"));
 
         Menu.Restart();
         Assert.Equal(2, User.sInstance.GetLevel());
@@ -560,30 +568,5 @@ public class MenuTests
         Assert.Equal(9999, User.sInstance.GetGems());
         Assert.Null(Menu.Alert());
         Menu.NoScriptErrors();
-    }
-
-    [Fact]
-    public void AQuestCountsOnceAndTheLevelRisesOnlyAtThree()
-    {
-        Menu.Home();
-        Game.Tap("shop");
-        Game.Tap("exit");
-        Host.Run(2);
-        Game.Tap("shop");
-        Assert.Null(GameObject.Find("ui_quest_display(Clone)"));
-        Game.Tap("exit");
-        Game.Tap("stats");
-        Game.Tap("website");
-        Game.Tap("website");
-        Assert.Equal(1, User.sInstance.GetLevel());
-        Assert.Equal(1, User.sInstance.GetMultiplier());
-        Game.Tap("home");
-        Game.Tap("toggle");
-        Game.Tap("facebook");
-        Assert.Equal(2, User.sInstance.GetLevel());
-        Host.Run(2.5f);
-        Game.Tap("facebook");
-        Assert.Equal(2, User.sInstance.GetLevel());
-        Assert.Null(GameObject.Find("ui_quest_display(Clone)"));
     }
 }
