@@ -57,7 +57,6 @@ public class ErBullCoin : MonoBehaviour
         if( mPlayer.transform.position.z > ( transform.position.z + 5.0f) )
         {
             gameObject.SetActive(false);
-            transform.parent = null;
         }
     }
 
@@ -76,7 +75,6 @@ public class ErBullCoin : MonoBehaviour
                 So.und.playSound(sound);
             }
             gameObject.SetActive(false);
-            transform.parent = null;
         }
     }
 }

@@ -51,7 +51,6 @@ public class ErDonkey : MonoBehaviour
         if( mPlayer.transform.position.z > ( transform.position.z + 5.0f) )
         {
             gameObject.SetActive(false);
-            transform.parent = null;
         }
     }
 
@@ -72,7 +71,6 @@ public class ErDonkey : MonoBehaviour
                 So.und.playSound(sound);
             }
             gameObject.SetActive(false);
-            transform.parent = null;
         }
     }
 }

@@ -56,7 +56,6 @@ public class ErFly : MonoBehaviour
         if( mPlayer.transform.position.z > ( transform.position.z + 5.0f) )
         {
             gameObject.SetActive(false);
-            transform.parent = null;
         }
     }
 
@@ -75,7 +74,6 @@ public class ErFly : MonoBehaviour
                 So.und.playSound(sound);
             }
             gameObject.SetActive(false);
-            transform.parent = null;
         }
     }
 }

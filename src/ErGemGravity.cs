@@ -56,7 +56,6 @@ public class ErGemGravity : MonoBehaviour
         if( mPlayer.transform.position.z > ( transform.position.z + 5.0f) )
         {
             gameObject.SetActive(false);
-            transform.parent = null;
         }
     }
 
@@ -74,7 +73,6 @@ public class ErGemGravity : MonoBehaviour
                 So.und.playSound(sound);
             }
             gameObject.SetActive(false);
-            transform.parent = null;
         }
     }
 }

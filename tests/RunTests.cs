@@ -294,6 +294,36 @@ public class RunTests
         Assert.True(player.GetIsRunning());
     }
 
+    // Pools hold 4 of each pickup: a pickup taken or passed goes back with its chunk.
+    [Fact]
+    public void PickupsComeBackAfterMoreRunsThanAPoolHolds()
+    {
+        ErController player = Play();
+        int donkeys = User.sInstance.GetItemCount("Donkey");
+        for (int run = 1; run <= 10; run++)
+        {
+            if (run <= 5)
+            {
+                RunTo(100);
+                Assert.Equal(donkeys + run, User.sInstance.GetItemCount("Donkey"));
+                Assert.NotNull(Object.FindObjectOfType(typeof(ErGemGravity)));
+                RunTo(120);
+            }
+            else
+            {
+                RunTo(250);
+                Assert.NotNull(Object.FindObjectOfType(typeof(ErBullCoin)));
+                RunTo(370);
+                Assert.Equal(1, Stats.GetStorks());
+            }
+            User.sStartBagIdx = run < 5 ? -1 : 1;
+            TapPause();
+            Game.Tap("restart");
+            Game.RunUntil(() => Player != null && Player != player && Player.GetIsRunning(), 10);
+            player = Player;
+        }
+    }
+
     [Fact]
     public void ABumpStaggersAndWakesTheChaserAndASecondBumpWhileChasedCrashes()
     {
