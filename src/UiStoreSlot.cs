@@ -34,8 +34,8 @@ public class UiStoreSlot : MonoBehaviour
 	
 	private void Start()
 	{
-		expand.SetActive(true);
-		collapse.SetActive(false);
+		expand.SetActive(false);
+		collapse.SetActive(true);
 		// This clears the shared expanded-row reference on every Start, so no row is treated as
 		// expanded when the store opens.
 		sSlot = null;

@@ -57,11 +57,13 @@ static class Menu
         throw new Exception("no shop row " + description);
     }
 
-    // Taps a button of a shop row (BuyCoins, BuyCash, ExpandButton, CollapseButton) and waits
+    // Taps a shown button of a shop row (BuyCoins, BuyCash, ExpandButton, CollapseButton) and waits
     // until the row takes presses again.
     public static void TapRow(string description, string button)
     {
-        Transform t = Row(description).transform.Find(button) ?? Row(description).transform.Find("Expand/" + button);
+        Transform row = Row(description).transform;
+        Transform t = row.Find(button) ?? row.Find("Expand/" + button) ?? row.Find("Collapse/" + button);
+        Assert.True(t.gameObject.activeInHierarchy, button + " is hidden");
         Host.Tap(t.gameObject);
         Host.Run(1.4f);
     }
@@ -267,12 +269,20 @@ public class MenuTests
     {
         Menu.Home();
         Game.Tap("shop");
+        Assert.Empty(HostView.Targets("collapse"));
+        Assert.Null(Game.Text("Expand/Line0"));
         Transform bull = Menu.Row("Bull Rush").transform;
         float y = bull.position.y;
         Menu.TapRow("Medpack", "ExpandButton");
+        Assert.Equal("Continue a run", Game.Text("Expand/Line0"));
+        Assert.Single(HostView.Targets("collapse"));
+        Assert.Equal(10, HostView.Targets("expand").Count);
         Assert.Equal(y - 1.5f, bull.position.y, 3);
         Menu.TapRow("Medpack", "CollapseButton");
+        Assert.Null(Game.Text("Expand/Line0"));
+        Assert.Empty(HostView.Targets("collapse"));
         Assert.Equal(y, bull.position.y, 3);
+        Assert.Equal(2, Menu.Row("Bird Flight").transform.position.y - y, 3);
 
         Game.Tap("help");
         Assert.NotNull(Game.Text("ui_store(Clone)/HelpPage"));
@@ -283,6 +293,7 @@ public class MenuTests
         Game.Tap("items");
         Assert.Null(Game.Text("ui_store(Clone)/HelpPage"));
         Assert.Equal(11, HostView.Targets("expand").Count);
+        Assert.Equal(y, bull.position.y, 3);
 
         Game.Tap("exit");
         Assert.Equal("GuiHome,GuiOptions", Menu.Screens());
