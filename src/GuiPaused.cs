@@ -149,6 +149,7 @@ public class GuiPaused : UiScreen
             if (mIsInGame)
             {
                 FlurryAnalytics.sInstance.TrackEvent(this.name + ":Click-Home-EndGame", false);
+                User.sInstance.StopScoreCheckPoints();
                 
                 // We have to remove game UI, since GuiHome handles the title button logic.
 				UiManager.RemoveScreen("GuiInGame");

@@ -448,7 +448,8 @@ public class RunTests
     [Fact]
     public void PauseRestartStartsANewRunAndHomeEndsIt()
     {
-        ErController player = Play();
+        string prefs = NewPrefs(true);
+        ErController player = Play(prefs: prefs);
         RunTo(100);
         TapPause();
         Game.Tap("restart");
@@ -458,6 +459,14 @@ public class RunTests
         Game.Tap("home");
         Assert.Equal("GuiHome", HostView.Screens()[0]);
         Assert.NotEmpty(HostView.Targets("play"));
+
+        // the run left is not credited on the next start
+        Host.Run(4);
+        Application.Quit();
+        Home(prefs);
+        Assert.Null(AndroidBridge.CurrentAlert);
+        Assert.Equal(0, User.sInstance.GetTotalGames());
+        Assert.Equal(0, User.sInstance.GetHighScore(-1));
     }
 
     static void Crash()
