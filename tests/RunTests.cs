@@ -14,7 +14,8 @@ using Xunit;
 ///     barrel on the right at 360; a Bump at 530, Crash blocks on both sides at 600, a Duck bar
 ///     at 650.
 ///   runs from a start bag begin with the safe chunk (gems 20-236 in the middle); from bag 2
-///     (start bag 1): bull coin left at 280, barrel left 340, Crash block left 400, bird middle 360.
+///     (start bag 1): bull coin left at 280, barrel left 340, Crash block left 400, bird middle 360,
+///     a clown on its ball in the middle, met at about 540.
 /// </summary>
 public class RunTests
 {
@@ -191,6 +192,18 @@ public class RunTests
         Touch();
         Assert.Equal("No grenades!", Game.Text("uiNoBombs(Clone)"));
         Assert.Equal(2, Stats.GetShotsFired());
+
+        // bag 2's clown on its ball is blasted from the ground, so it does not bump the runner
+        player = Play(startBag: 1);
+        RunTo(300);
+        Swipe("right");
+        RunTo(420);
+        Swipe("left");
+        RunTo(500);
+        Touch();
+        Game.RunUntil(() => Stats.GetInsects() == 1, 2);
+        RunTo(650);
+        Assert.Equal(60, player.GetRunSpeed());
     }
 
     [Fact]
