@@ -95,8 +95,6 @@ public class UiStoreSlot : MonoBehaviour
 		// its price, icon and button are hidden.
 		if (upgrade < mItem.upgradeCosts.Length && mItem.upgradeCosts[upgrade] > 0) {
 			currentPrice = mItem.upgradeCosts[upgrade];
-		} else if (!isUpgrade && mItem.upgradeCosts.Length > 0) {
-			currentPrice = mItem.upgradeCosts[mItem.upgradeCosts.Length - 1];
 		}
 		
 		if (currentPrice <= 0) {
@@ -144,8 +142,6 @@ public class UiStoreSlot : MonoBehaviour
 		
 		if (upgrade < mItem.upgradeCostsCash.Length && mItem.upgradeCostsCash[upgrade] > 0) {
 			currentPrice = mItem.upgradeCostsCash[upgrade];
-		} else if (!isUpgrade && mItem.upgradeCostsCash.Length > 0) {
-			currentPrice = mItem.upgradeCostsCash[mItem.upgradeCostsCash.Length - 1];
 		}
 		
 		if (currentPrice <= 0) {

@@ -230,8 +230,9 @@ public class MenuTests
         Assert.Equal(5, User.sInstance.GetItemUpgrade("Bird"));
         Assert.Equal(7000 - 200 - 1000 - 2000, User.sInstance.GetGems());
         Assert.Equal(0, User.sInstance.GetCash());
-        Assert.Equal("Full", Menu.Shown(bird.priceCash));
+        Assert.Null(Menu.Shown(bird.priceCash));
         Assert.Null(Menu.Shown(bird.priceCoins));
+        Assert.False(bird.buyCoinsButton.activeSelf || bird.buyCashButton.activeSelf);
         Assert.All(bird.upgradeLevels, p => Assert.Equal("tex_pip_on", Menu.Texture(p.renderer)));
         Menu.NoScriptErrors();
     }
@@ -538,13 +539,7 @@ public class MenuTests
         UiStoreSlot.UpdateAllSlots();
         Menu.TapRow("Bull Rush", "BuyCoins");
         Assert.Equal(5, User.sInstance.GetItemUpgrade("Bull"));
-        Assert.False(Menu.Row("Bull Rush").buyCoinsButton.collider.enabled);
-        Assert.Equal("tex_max", Menu.Texture(Menu.Row("Bull Rush").buyCoinsButton.renderer));
-        User.sInstance.SetGems(9999);
-        Menu.TapRow("Bull Rush", "BuyCoins");
-        Menu.TapRow("Bull Rush", "BuyCash");
-        Assert.Equal(5, User.sInstance.GetItemUpgrade("Bull"));
-        Assert.Equal(9999, User.sInstance.GetGems());
+        Assert.False(Menu.Row("Bull Rush").buyCoinsButton.activeSelf || Menu.Row("Bull Rush").buyCashButton.activeSelf);
         Assert.Null(Menu.Alert());
         Menu.NoScriptErrors();
     }
