@@ -57,11 +57,13 @@ static class Menu
         throw new Exception("no shop row " + description);
     }
 
-    // Taps a button of a shop row (BuyCoins, BuyCash, ExpandButton, CollapseButton) and waits
+    // Taps a shown button of a shop row (BuyCoins, BuyCash, ExpandButton, CollapseButton) and waits
     // until the row takes presses again.
     public static void TapRow(string description, string button)
     {
-        Transform t = Row(description).transform.Find(button) ?? Row(description).transform.Find("Expand/" + button);
+        Transform row = Row(description).transform;
+        Transform t = row.Find(button) ?? row.Find("Expand/" + button) ?? row.Find("Collapse/" + button);
+        Assert.True(t.gameObject.activeInHierarchy, button + " is hidden");
         Host.Tap(t.gameObject);
         Host.Run(1.4f);
     }
@@ -236,8 +238,9 @@ public class MenuTests
         Assert.Equal(5, User.sInstance.GetItemUpgrade("Bird"));
         Assert.Equal(7000 - 200 - 1000 - 2000, User.sInstance.GetGems());
         Assert.Equal(0, User.sInstance.GetCash());
-        Assert.Equal("Full", Menu.Shown(bird.priceCash));
+        Assert.Null(Menu.Shown(bird.priceCash));
         Assert.Null(Menu.Shown(bird.priceCoins));
+        Assert.False(bird.buyCoinsButton.activeSelf || bird.buyCashButton.activeSelf);
         Assert.All(bird.upgradeLevels, p => Assert.Equal("tex_pip_on", Menu.Texture(p.renderer)));
         Menu.NoScriptErrors();
     }
@@ -275,12 +278,20 @@ public class MenuTests
     {
         Menu.Home();
         Game.Tap("shop");
+        Assert.Empty(HostView.Targets("collapse"));
+        Assert.Null(Game.Text("Expand/Line0"));
         Transform bull = Menu.Row("Bull Rush").transform;
         float y = bull.position.y;
         Menu.TapRow("Medpack", "ExpandButton");
+        Assert.Equal("Continue a run", Game.Text("Expand/Line0"));
+        Assert.Single(HostView.Targets("collapse"));
+        Assert.Equal(10, HostView.Targets("expand").Count);
         Assert.Equal(y - 1.5f, bull.position.y, 3);
         Menu.TapRow("Medpack", "CollapseButton");
+        Assert.Null(Game.Text("Expand/Line0"));
+        Assert.Empty(HostView.Targets("collapse"));
         Assert.Equal(y, bull.position.y, 3);
+        Assert.Equal(2, Menu.Row("Bird Flight").transform.position.y - y, 3);
 
         Game.Tap("help");
         Assert.NotNull(Game.Text("ui_store(Clone)/HelpPage"));
@@ -291,6 +302,7 @@ public class MenuTests
         Game.Tap("items");
         Assert.Null(Game.Text("ui_store(Clone)/HelpPage"));
         Assert.Equal(11, HostView.Targets("expand").Count);
+        Assert.Equal(y, bull.position.y, 3);
 
         Game.Tap("exit");
         Assert.Equal("GuiHome,GuiOptions", Menu.Screens());
@@ -559,13 +571,7 @@ public class MenuTests
         UiStoreSlot.UpdateAllSlots();
         Menu.TapRow("Bull Rush", "BuyCoins");
         Assert.Equal(5, User.sInstance.GetItemUpgrade("Bull"));
-        Assert.False(Menu.Row("Bull Rush").buyCoinsButton.collider.enabled);
-        Assert.Equal("tex_max", Menu.Texture(Menu.Row("Bull Rush").buyCoinsButton.renderer));
-        User.sInstance.SetGems(9999);
-        Menu.TapRow("Bull Rush", "BuyCoins");
-        Menu.TapRow("Bull Rush", "BuyCash");
-        Assert.Equal(5, User.sInstance.GetItemUpgrade("Bull"));
-        Assert.Equal(9999, User.sInstance.GetGems());
+        Assert.False(Menu.Row("Bull Rush").buyCoinsButton.activeSelf || Menu.Row("Bull Rush").buyCashButton.activeSelf);
         Assert.Null(Menu.Alert());
         Menu.NoScriptErrors();
     }

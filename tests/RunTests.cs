@@ -14,7 +14,8 @@ using Xunit;
 ///     barrel on the right at 360; a Bump at 530, Crash blocks on both sides at 600, a Duck bar
 ///     at 650.
 ///   runs from a start bag begin with the safe chunk (gems 20-236 in the middle); from bag 2
-///     (start bag 1): bull coin left at 280, barrel left 340, Crash block left 400, bird middle 360.
+///     (start bag 1): bull coin left at 280, barrel left 340, Crash block left 400, bird middle 360,
+///     a clown on its ball in the middle, met at about 540.
 /// </summary>
 public class RunTests
 {
@@ -190,6 +191,18 @@ public class RunTests
         Touch();
         Assert.Equal("No grenades!", Game.Text("uiNoBombs(Clone)"));
         Assert.Equal(2, Stats.GetShotsFired());
+
+        // bag 2's clown on its ball is blasted from the ground, so it does not bump the runner
+        player = Play(startBag: 1);
+        RunTo(300);
+        Swipe("right");
+        RunTo(420);
+        Swipe("left");
+        RunTo(500);
+        Touch();
+        Game.RunUntil(() => Stats.GetInsects() == 1, 2);
+        RunTo(650);
+        Assert.Equal(60, player.GetRunSpeed());
     }
 
     [Fact]
@@ -291,6 +304,36 @@ public class RunTests
         Game.RunUntil(() => player.GetMountType() == ErController.MountType.kNone, 10);
         Game.RunUntil(() => player.GetComponent<CharacterController>().isGrounded, 5);
         Assert.True(player.GetIsRunning());
+    }
+
+    // Pools hold 4 of each pickup: a pickup taken or passed goes back with its chunk.
+    [Fact]
+    public void PickupsComeBackAfterMoreRunsThanAPoolHolds()
+    {
+        ErController player = Play();
+        int donkeys = User.sInstance.GetItemCount("Donkey");
+        for (int run = 1; run <= 10; run++)
+        {
+            if (run <= 5)
+            {
+                RunTo(100);
+                Assert.Equal(donkeys + run, User.sInstance.GetItemCount("Donkey"));
+                Assert.NotNull(Object.FindObjectOfType(typeof(ErGemGravity)));
+                RunTo(120);
+            }
+            else
+            {
+                RunTo(250);
+                Assert.NotNull(Object.FindObjectOfType(typeof(ErBullCoin)));
+                RunTo(370);
+                Assert.Equal(1, Stats.GetStorks());
+            }
+            User.sStartBagIdx = run < 5 ? -1 : 1;
+            TapPause();
+            Game.Tap("restart");
+            Game.RunUntil(() => Player != null && Player != player && Player.GetIsRunning(), 10);
+            player = Player;
+        }
     }
 
     [Fact]
@@ -421,7 +464,8 @@ public class RunTests
     [Fact]
     public void PauseRestartStartsANewRunAndHomeEndsIt()
     {
-        ErController player = Play();
+        string prefs = NewPrefs(true);
+        ErController player = Play(prefs: prefs);
         RunTo(100);
         TapPause();
         Game.Tap("restart");
@@ -431,6 +475,14 @@ public class RunTests
         Game.Tap("home");
         Assert.Equal("GuiHome", HostView.Screens()[0]);
         Assert.NotEmpty(HostView.Targets("play"));
+
+        // the run left is not credited on the next start
+        Host.Run(4);
+        Application.Quit();
+        Home(prefs);
+        Assert.Null(AndroidBridge.CurrentAlert);
+        Assert.Equal(0, User.sInstance.GetTotalGames());
+        Assert.Equal(0, User.sInstance.GetHighScore(-1));
     }
 
     static void Crash()
