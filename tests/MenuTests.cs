@@ -134,11 +134,11 @@ public class MenuTests
         Game.Tap("Left");
         Assert.Equal(2, User.sInstance.GetCharacterId());
         Host.Run(1);
-        Host.Swipe(new Vector2(-150, 0), HostView.Targets("CharacterSelector")[0]);
+        Program.Execute("swipe left CharacterSelector");
         Assert.Equal(0, User.sInstance.GetCharacterId());
         Assert.Single(HostView.Targets("play"));
         Host.Run(1);
-        Host.Swipe(new Vector2(150, 0), HostView.Targets("CharacterSelector")[0]);
+        Program.Execute("swipe right CharacterSelector");
         Assert.Equal(2, User.sInstance.GetCharacterId());
         Assert.Single(HostView.Targets("unlock"));
 

@@ -69,14 +69,12 @@ public class RunTests
         Game.RunUntil(() => Stats.GetDistance() >= distance, 40);
     }
 
+    // The example's swipe (a swipe and 0.2 s).
     static void Swipe(string direction, int times = 1)
     {
-        Vector2 offset = direction == "left" ? new Vector2(-150, 0) : direction == "right" ? new Vector2(150, 0)
-            : direction == "up" ? new Vector2(0, 150) : new Vector2(0, -150);
         for (int i = 0; i < times; i++)
         {
-            Host.Swipe(offset);
-            Host.Run(0.2f);
+            Program.Execute("swipe " + direction);
         }
     }
 
