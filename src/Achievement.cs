@@ -567,9 +567,6 @@ public class Achievement : MonoBehaviour {
             PlayerPrefs.SetInt(kPlayerPrefName + idx, 1);
 
             CancelInvoke("NoGemsDistanceCheck");
-            // After this quest completes, the gem handler is detached until the next
-            // RegisterListeners. Combo streaks stop counting during that time.
-            ErCrystal.onCollectedE -= OnGemCollected;
             DisplayUiQuest(idx);
             LevelUpCheck();
         }
@@ -730,6 +727,10 @@ public class Achievement : MonoBehaviour {
 
     public void DisplaySuper()
     {
+        if (mUiVfx)
+        {
+            Destroy(mUiVfx);
+        }
         mUiVfx = Instantiate(pf_ui_super) as GameObject;
         Destroy(mUiVfx, 3);
     }

@@ -45,8 +45,6 @@ public class BlurEffect : MonoBehaviour {
     // Use this for initialization
     protected void Start () 
     {
-        tint.SetActive(false);
-
         // Disable if we don't support image effects
         if (!SystemInfo.supportsImageEffects) {
             enabled = false;

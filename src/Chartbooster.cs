@@ -30,6 +30,7 @@ public class Chartbooster : MonoBehaviour
     public static void CacheAds()
     {
         Debug.Log("CacheAds");
+        ChartboostAndroidManager.didFailToCacheInterstitialEvent -= didFailToCacheInterstitialEvent;
         ChartboostAndroidManager.didFailToCacheInterstitialEvent += didFailToCacheInterstitialEvent;
         ChartboostAndroid.cacheInterstitial("Results3");
 		ChartboostAndroid.cacheInterstitial("Results5");

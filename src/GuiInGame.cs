@@ -86,6 +86,10 @@ public class GuiInGame : UiScreen
         
         Destroy(mInGameUi);
         mInGameUi = null;
+        foreach (GameObject countDown in mCountDown)
+        {
+            Destroy(countDown);
+        }
     }
 
     void Start()

@@ -181,7 +181,7 @@ public class GuiPaused : UiScreen
             FlurryAnalytics.sInstance.TrackEvent(this.name + ":Click-Exit", false);
            
             // mGameMusicTrack is set only when Start swapped to menu music.
-            if (MusicTrackManager.sInstance && mGameMusicTrack != string.Empty)
+            if (MusicTrackManager.sInstance && !string.IsNullOrEmpty(mGameMusicTrack))
             {
                 MusicTrackManager.sInstance.FadeIn(mGameMusicTrack);
             }

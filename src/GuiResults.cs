@@ -61,9 +61,9 @@ public class GuiResults : UiScreen
             mUser.SetTotalGames( mUser.GetTotalGames() + 1);
             mUser.SetTotalDistance( mUser.GetTotalDistance() + stats.GetDistance());
 
-            // A false return from RecordScore marks the run as a high score. Zombies count 10
+            // A true return from RecordScore marks the run as a high score. Zombies count 10
             // points each; for example 1000 score, 30 gems and 4 zombies record 1070.
-            if (!mUser.RecordScore(mUser.GetGameStats().GetScore() +
+            if (mUser.RecordScore(mUser.GetGameStats().GetScore() +
                 mUser.GetGameStats().GetGems() +
                 mUser.GetGameStats().GetInsects() * 10))
             {
@@ -95,7 +95,7 @@ public class GuiResults : UiScreen
 
         if (stats.IsHighScore())
         {
-            mUiScript.UpdateIsHighScore(false);
+            mUiScript.UpdateIsHighScore(true);
         }
 
         mUiScript.UpdateScore( mUser.GetGameStats().GetScore());

@@ -144,7 +144,7 @@ public class GuiShop : UiScreen
             
             sIsInput = false;
             // Without a saved track, the screen is removed with no music change.
-            if (MusicTrackManager.sInstance && mGameMusicTrack != string.Empty)
+            if (MusicTrackManager.sInstance && !string.IsNullOrEmpty(mGameMusicTrack))
             {
                 MusicTrackManager.sInstance.FadeIn(mGameMusicTrack);
 				UiManager.RemoveScreen(this.name);

@@ -140,7 +140,15 @@ public class MusicTrackManager : MonoBehaviour
         int oldSound = currentSound;
         currentSound = id;
         
-        // Requesting the track already playing does nothing.
+        // A fade cut short leaves its old track playing; only the track fading out and the new
+        // one go on.
+        for (int i = 0; i < audioSources.Length; i++)
+        {
+            if (i != oldSound && i != currentSound)
+                audioSources[i].Stop();
+        }
+        
+        // Requesting the track already playing starts no new fade.
         if(currentSound != oldSound)
         {
             audioSources[currentSound].time = 0.0f;

@@ -68,6 +68,7 @@ public class UiGameBackground : MonoBehaviour {
 		
 		if (mTargetTexture) {
 			mTargetTexture.Release();
+			Destroy(mTargetTexture);
 			mTargetTexture = null;
 		}
 	}

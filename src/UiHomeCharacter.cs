@@ -127,6 +127,7 @@ public class UiHomeCharacter : MonoBehaviour {
 	private void OnCharacterId(int inId ) {
 		if (inId == id) {
 			if (vfx != null && vfx.Length > 0) {
+				CancelInvoke("VoiceOver");
 				InvokeRepeating("VoiceOver", 0, 13f);
 			}
 		} else {

@@ -102,6 +102,7 @@ public class UiStoreSlot : MonoBehaviour
 			coinIcon.SetActive(false);
 			buyCoinsButton.SetActive(false);
 		} else {
+			buyCoinsButton.SetActive(true);
 			// Coin prices are checked against GetGems, so the "coins" in this UI are the gem
 			// balance.
 			bool canAfford = (currentPrice<=User.sInstance.GetGems());
@@ -150,6 +151,7 @@ public class UiStoreSlot : MonoBehaviour
 			buyCashButton.SetActive(false);
 		}
 		else {
+			buyCashButton.SetActive(true);
 			bool canAfford = (currentPrice<=User.sInstance.GetCash());
 			if (canAfford && isUpgrade && !isNoUpgrade) {
 				priceCash.gameObject.SetActive(true);
@@ -256,7 +258,7 @@ public class UiStoreSlot : MonoBehaviour
 			collapse.SetActive(false);
 			// Only one row stays expanded at a time, so the previously expanded row is collapsed
 			// before this row takes its place.
-			if (sSlot != null) {
+			if (sSlot != null && sSlot != this) {
 				manager = FindObjectOfType(typeof(UIStoreDisplay)) as UIStoreDisplay;
 				manager.OnItemSlotExpand(false,sSlot);
 				sSlot.expand.SetActive(false);

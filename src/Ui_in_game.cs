@@ -314,7 +314,7 @@ public class Ui_in_game : MonoBehaviour
 				}
 				controller.SetMount(true, ErController.MountType.kLight, t);
 				powerUpAnimObject.animation.Play(animButtonPress.name);
-				itemInventoryCountDisplay.text = count.ToString();
+				itemInventoryCountDisplay.text = (count-1).ToString();
 				powerUpMesh.renderer.material.mainTexture = powerUpTextureZero;
 				FlurryAnalytics.sInstance.TrackEvent("Donkey Use", false);
 			} 

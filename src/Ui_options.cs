@@ -40,12 +40,16 @@ public class Ui_options : MonoBehaviour
             case "toggle":
                 if (window.activeSelf)
 	        	{
-	        	    if (windowAnimCloseClip != null &&
+	        	    if (windowAnimation != null &&
 	        	        windowAnimCloseClip != null &&
 	        	        windowAnimCloseClip.name != string.Empty)
 		            {
 			            windowAnimation.Play(windowAnimCloseClip.name);
                         Invoke("OnWindowClose", windowAnimCloseClip.length);
+		            }
+		            else
+		            {
+			            OnWindowClose();
 		            }
 	 	        }
 	 	        else

@@ -16,9 +16,9 @@ public class ui_powerup_press : MonoBehaviour {
         {
             if (anim &&
                 clip &&
-                anim.clip.name != string.Empty)
+                clip.name != string.Empty)
             {
-                anim.Play(anim.clip.name);
+                anim.Play(clip.name);
             }
             mIsPressed = true;
             Invoke("Press", delay);

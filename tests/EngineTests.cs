@@ -109,5 +109,12 @@ public class EngineTests
         Assert.Equal(0.5f, menu.volume, 3);
         Assert.False(game.isPlaying);
         Assert.True(menu.isPlaying);
+
+        // the same track asked for again mid-fade: the track it was leaving stops
+        music.FadeIn("Game");
+        Host.Run(0.5f);
+        music.FadeIn("Game");
+        Host.Run(0.1f);
+        Assert.False(menu.isPlaying);
     }
 }
