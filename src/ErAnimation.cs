@@ -366,7 +366,7 @@ public class ErAnimation : MonoBehaviour
     {
         mLookbackAnim = null;
         animation.CrossFade(rollMountStart.name, rollStartBlend);
-        animation.CrossFade(rollingMount.name, rollingBlend);
+        animation.CrossFadeQueued(rollingMount.name, rollingBlend);
     }
     public void MountAfterRoll()
     {

@@ -35,7 +35,7 @@ public class ErBullController : MonoBehaviour
 
     void StrafeLeft()
     {
-        animation.Play("BullStrafe_left");
+        animation.Play("Bull_Strafe_left");
         animation.PlayQueued("Bull_Running");
     }
 

@@ -236,6 +236,7 @@ public class ErChaser : MonoBehaviour
 
     void OnPlayerCrash()
     {
+        CancelInvoke("SlowDown");
         gameObject.SetActive(true);
         SetState(State.kCatchPlayer);
     }

@@ -308,8 +308,7 @@ public class ErChunkManager : MonoBehaviour
                 nextId = Random.Range(1, undergroundChunks.Length - 1);
 
                 CreateUnderGround(nextId, chunkHolder);
-                // Takes data from chunks, not undergroundChunks, with the underground id.
-                nextChunkData = chunks[nextId];
+                nextChunkData = undergroundChunks[nextId];
             }
             else if (mUndergroundChunkCount == undergroundChunkCount)
             {
@@ -317,7 +316,7 @@ public class ErChunkManager : MonoBehaviour
 
                 // Last piece is tunnel chunk;
                 CreateUnderGround(nextId, chunkHolder);
-                nextChunkData = chunks[nextId];
+                nextChunkData = undergroundChunks[nextId];
                 mIsUnderGround = false;
                 usedSpecial = true;
             }
@@ -364,6 +363,7 @@ public class ErChunkManager : MonoBehaviour
                     if (mCurrentChunk == null)
                     {
                         CreateChunk(curId, attachTo, player, false, isInit);
+                        mCurrentChunk = chunks[curId];
                         Debug.LogWarning("Chunk bag empty!" + curId);
                     }
                     else
@@ -612,9 +612,9 @@ public class ErChunkManager : MonoBehaviour
                         // For a chunk already in play, parts nearer than z 110 are skipped.
                         if (part.transform.position.z < 110)
                         {
-                            // Skipped parts are unparented but stay first in the free list,
-                            // unused.
-                            part.transform.parent = null;
+                            // Skipped parts go back under the manager and stay first in the
+                            // free list, unused.
+                            part.transform.parent = transform;
                             continue;
                         }
                     }
@@ -622,7 +622,7 @@ public class ErChunkManager : MonoBehaviour
                     {
                         if (part.transform.position.z > maxDist)
                         {
-                            part.transform.parent = null;
+                            part.transform.parent = transform;
                             continue;
                         }
                     }

@@ -972,7 +972,7 @@ public class ErController : MonoBehaviour
                 {
                     Invoke("BlinkMount", 0.06f);
                 }
-                else
+                else if (mMountDuration != -1.0f)
                 {
                     mMountTime = Time.time;
                     Invoke("BlinkMount", mMountDuration);
@@ -1171,6 +1171,7 @@ public class ErController : MonoBehaviour
             if (mMountType == MountType.kAiriel)
             {
                 mVelocity.y = 0.0f;
+                mController.center = mColliderOffset;
             }
             else
             {

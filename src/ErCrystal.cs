@@ -199,7 +199,7 @@ public class ErCrystal : MonoBehaviour
 				}
 				else if (mPlayer.transform.position.y >= -2.0f)
 				{
-					if (transform.position.y >= -2.0f)
+					if (transform.position.y >= -2.0f && transform.position.y < mPlayer.ceiling)
 					{
 						onceEnableTime = true;
 					}

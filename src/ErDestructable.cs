@@ -69,6 +69,7 @@ public class ErDestructable : MonoBehaviour
 	void OnCreate(float inTime)
 	{	
 		player = FindObjectOfType(typeof(ErController)) as ErController;			
+		mIsBull = false;
 		
 		if (forceBrokenLayer)
 		{
@@ -178,8 +179,8 @@ public class ErDestructable : MonoBehaviour
 			if (rigidbody.isKinematic)
 			{
 				rigidbody.isKinematic = false;
-				rigidbody.AddForce(new Vector3(Random.Range(-1,1), 1.0f, 1.0f) * 8000.0f);
-				rigidbody.AddTorque(new Vector3(Random.Range(-1,1), 1.0f, 1.0f) * 2000.0f);
+				rigidbody.AddForce(new Vector3(Random.Range(-1.0f,1.0f), 1.0f, 1.0f) * 8000.0f);
+				rigidbody.AddTorque(new Vector3(Random.Range(-1.0f,1.0f), 1.0f, 1.0f) * 2000.0f);
 			}
 		}
 		
@@ -212,8 +213,8 @@ public class ErDestructable : MonoBehaviour
 			
 			if (mountType == ErController.MountType.kHeavy)
 			{
-				// This stays set for the rest of this component's life, so later hits also count
-				// toward bull stats.
+				// This stays set until the part is reused, so later hits also count toward bull
+				// stats.
 				mIsBull = true;	
 			}
 			

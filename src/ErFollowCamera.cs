@@ -181,16 +181,17 @@ public class ErFollowCamera : MonoBehaviour
 		}
 
         // temp hack to allow for camera info to set override Y
+        float targetY = mPos.y;
         if (mOverrideY != float.MinValue)
         {
-            mPos.y = mOverrideY;
+            targetY = mOverrideY;
         }
 
 		mWorkPos 	= transform.position;
 		// Lerping by time times speed gives exponential easing; at 60 fps with speed 1 about 1.7%
 		// of the remaining gap closes each frame.
 		mWorkPos.x 	= Mathf.Lerp(mWorkPos.x, mPos.x, Time.deltaTime * ErController.sTimeScale * mXSpeed);
-		mWorkPos.y 	= Mathf.Lerp(mWorkPos.y, mPos.y, Time.deltaTime * ErController.sTimeScale * mYSpeed);
+		mWorkPos.y 	= Mathf.Lerp(mWorkPos.y, targetY, Time.deltaTime * ErController.sTimeScale * mYSpeed);
 		mWorkPos.z 	= Mathf.Lerp(mWorkPos.z, mPos.z, Time.deltaTime * ErController.sTimeScale * mZSpeed);
 		
 		transform.position	= mWorkPos;

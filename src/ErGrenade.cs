@@ -73,9 +73,9 @@ public class ErGrenade : MonoBehaviour
 					
 					mPos = transform.position;
 					
-			        // The explosion snaps to the nearest lane: 11 and above goes to 11, 0 to under
-			        // 11 goes to 0, and anything below 0 goes to -11.
-			        mPos.x = (mPos.x >= 11.0f) ? 11 : ((mPos.x >= 0.0f) ? 0 : -11);
+			        // The explosion snaps to the nearest lane: 5.5 and above goes to 11, -5.5 to
+			        // under 5.5 goes to 0, and anything below -5.5 goes to -11.
+			        mPos.x = (mPos.x >= 5.5f) ? 11 : ((mPos.x >= -5.5f) ? 0 : -11);
 					
 					// Placed with the world bend applied so it lines up with the curved ground
 					// that is drawn.

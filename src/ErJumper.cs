@@ -50,17 +50,20 @@ public class ErJumper : MonoBehaviour
 	OnCreate(float inTime)
 	{
 		// Subscribed here rather than in OnEnable because pooled objects get OnCreate on reuse;
-		// OnCrash and OnDestroy unsubscribe.
+		// OnCrash and OnDestroy unsubscribe, and a reuse drops what a hidden part still holds.
+		ErController.onCrashE	-= OnCrash;
 		ErController.onCrashE	+= OnCrash;
 		
         rigidbody.isKinematic = false;
         animationNode.Play(idleAnim.name);		
+        CancelInvoke("Jump");
         InvokeRepeating("Jump", jumpInterval, jumpInterval);
 	}
     
     void OnCrash()
     {
 		ErController.onCrashE	-= OnCrash;
+		CancelInvoke("Jump");
 		
         animationNode.Play(idleAnim.name);
         // A random start time keeps jumpers from idling in step after a crash.

@@ -276,6 +276,9 @@ public class RunTests
         Assert.Equal(ErController.MountType.kHeavy, player.GetMountType());
         Assert.Equal(1, Stats.GetBarrels());
         Assert.Equal(1, Stats.GetBullDestroys());
+        Swipe("right");
+        Swipe("left");
+        Assert.True(GameObject.Find("Bull").animation.IsPlaying("Bull_Strafe_left"));
         Game.RunUntil(() => player.GetMountType() == ErController.MountType.kNone, 11);
         Assert.True(player.GetIsRunning());
     }
@@ -284,10 +287,19 @@ public class RunTests
     public void TheBirdFliesOverAnAirChunkOfGemsThenLandsAgain()
     {
         ErController player = Play(startBag: 1);
+        Vector3 center = player.GetComponent<CharacterController>().center;
+        RunTo(350);
+        player.SetGemAttractZ(100, 5);
         RunTo(370);
         Assert.Equal(ErController.MountType.kAiriel, player.GetMountType());
         Assert.Equal(1, Stats.GetStorks());
         Assert.Equal("Fly!", Game.Text("uiFly(Clone)"));
+        // still climbing under the ceiling, the magnet leaves the gems above it where they are
+        Host.Run(0.3f);
+        foreach (ErCrystal gem in Object.FindObjectsOfType(typeof(ErCrystal)))
+        {
+            Assert.True(gem.transform.position.y < 2 || gem.transform.position.y >= player.ceiling);
+        }
         // in flight a swipe past the edge does not bump
         Swipe("right", 2);
         Assert.Equal(11, X);
@@ -302,6 +314,7 @@ public class RunTests
         Game.RunUntil(() => player.GetMountType() == ErController.MountType.kNone, 10);
         Game.RunUntil(() => player.GetComponent<CharacterController>().isGrounded, 5);
         Assert.True(player.GetIsRunning());
+        Assert.Equal(center, player.GetComponent<CharacterController>().center);
     }
 
     // Pools hold 4 of each pickup: a pickup taken or passed goes back with its chunk.
@@ -643,6 +656,8 @@ public class RunTests
         Game.RunUntil(() => Stats.GetInsects() == 1, 2);
         RunTo(970);
         Assert.False(chunks.IsUnderGround());
+        Assert.Contains("Tunnel", sChunks);
+        Assert.Contains("TunnelExit", sChunks);
         Assert.Equal(240f, chunks.GetFarChunkHolder().GetLength());
         Assert.True(player.GetIsUnderground());
         player.ExitUnderground();
