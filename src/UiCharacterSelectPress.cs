@@ -41,7 +41,7 @@ public class UiCharacterSelectPress : MonoBehaviour {
 			int numOfCharacter = User.sInstance.GetCharacterId();
 			if (isIncrement) {
 				numOfCharacter++;
-				if (numOfCharacter >= 3) {
+				if (numOfCharacter >= User.kMaxCharacters) {
 					numOfCharacter = 0;
 				}	
 			} else {

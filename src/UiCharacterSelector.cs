@@ -46,7 +46,7 @@ public class UICharacterSelector : MonoBehaviour {
 					// moves to the next id; a rightward drag moves to the previous one.
 					if (force.x < 10.0f) {
 						numOfCharacter++;
-						if (numOfCharacter >= 3) {
+						if (numOfCharacter >= User.kMaxCharacters) {
 							numOfCharacter = 0;
 						}
 					} else {

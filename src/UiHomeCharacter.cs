@@ -41,7 +41,7 @@ public class UiHomeCharacter : MonoBehaviour {
 			// The character after the current one (wrapping 2 to 0) waits on the right, the other
 			// on the left.
 			int numOfCharacter = User.sInstance.GetCharacterId() + 1;
-			if (numOfCharacter >= 3) {
+			if (numOfCharacter >= User.kMaxCharacters) {
 				numOfCharacter = 0;
 			}
 			if (numOfCharacter == id) {
@@ -141,7 +141,7 @@ public class UiHomeCharacter : MonoBehaviour {
 		// A character that leaves the center slides to its side slot.
 		if (pos.x == 0 && inId != id) {
 			numOfCharacter = inId + 1;
-			if (numOfCharacter >= 3) {
+			if (numOfCharacter >= User.kMaxCharacters) {
 				numOfCharacter = 0;
 			}			
 			if (numOfCharacter == id) {
@@ -162,7 +162,7 @@ public class UiHomeCharacter : MonoBehaviour {
 		} else {
 			pos = transform.position;
 			numOfCharacter = inId + 1;
-			if (numOfCharacter >= 3) {
+			if (numOfCharacter >= User.kMaxCharacters) {
 				numOfCharacter = 0;
 			}			
 			if (numOfCharacter == id) {

@@ -67,7 +67,7 @@ public class User : MonoBehaviour
 		
         
 		mGameStats = new GameStats();	
-		mHighScore = new ObscuredInt[3];
+		mHighScore = new ObscuredInt[kMaxCharacters];
 		
 		// keys for encrypted player prefs
 		EncryptedPlayerPrefs.keys = new string[5];
