@@ -65,7 +65,7 @@ public class Chartbooster : MonoBehaviour
 
     public static void TrackEvent(string e, Hashtable ht)
     {
-        ChartboostAndroid.trackEvent(e, 0, (Dictionary<string, object>)ht.toDictionary());
+        ChartboostAndroid.trackEvent(e, 0, ht.toDictionary());
     }
 
     public static void ShowAd()

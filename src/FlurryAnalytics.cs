@@ -17,7 +17,7 @@ public class FlurryAnalytics : MonoBehaviour
 		if (inParams == null)
 		{
 			if (!isTimed)
-				mFlurryClass.CallStatic("logEvent", (object)inName);
+				mFlurryClass.CallStatic("logEvent", inName);
 			else
 				mFlurryClass.CallStatic("logEvent", inName, true);
 		}
@@ -69,7 +69,7 @@ public class FlurryAnalytics : MonoBehaviour
 			AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 			mCurrentActivity = jc.GetStatic<AndroidJavaObject>("currentActivity");
 			mFlurryClass = new AndroidJavaClass("com.flurry.android.FlurryAgent");
-			mFlurryClass.CallStatic("setLogLevel", (int)2);
+			mFlurryClass.CallStatic("setLogLevel", 2);
 			mFlurryClass.CallStatic("setLogEnabled", true);
 			mFlurryClass.CallStatic("setLogEvents", true);
 			mFlurryClass.CallStatic("setCaptureUncaughtExceptions", true);

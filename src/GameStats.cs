@@ -78,7 +78,7 @@ public class GameStats
     //---------------------------------------------------------------------------
     public bool IsSubmitted()
     {
-        return ((int)mIsSubmitted == 1);
+        return (mIsSubmitted == 1);
     }
 
     //---------------------------------------------------------------------------
@@ -384,7 +384,7 @@ public class GameStats
             User.sInstance.UnlockAchievement("achievement_marksman");
         }
 
-        if (((int)mMultiplier - 1) < (User.sInstance).numZombiesNextMultiplier.Length)
+        if ((mMultiplier - 1) < (User.sInstance).numZombiesNextMultiplier.Length)
         {
             if (mMultInsects >= (User.sInstance).numZombiesNextMultiplier[mMultiplier - 1])
             {

@@ -59,32 +59,32 @@ public class Ui_stats : MonoBehaviour
     {
         yield return new WaitForEndOfFrame();
 
-        if (Mathf.Approximately((float)IosCameraSelector.sAspectRatio, 0.6666667f))
+        if (Mathf.Approximately(IosCameraSelector.sAspectRatio, 0.6666667f))
         {
             bg_640X960.SetActive(true);
         }
-        else if (Mathf.Approximately((float)IosCameraSelector.sAspectRatio, 0.75f))
+        else if (Mathf.Approximately(IosCameraSelector.sAspectRatio, 0.75f))
         {
             bg_768X1024.SetActive(true);
         }
-        else if (Mathf.Approximately((float)IosCameraSelector.sAspectRatio, 0.5633803f))
+        else if (Mathf.Approximately(IosCameraSelector.sAspectRatio, 0.5633803f))
         {
             bg_691X1229.SetActive(true);
         }
-        else if (Mathf.Approximately((float)IosCameraSelector.sAspectRatio, 0.5625f) ||
-                Mathf.Approximately((float)IosCameraSelector.sAspectRatio, 0.5620609f))
+        else if (Mathf.Approximately(IosCameraSelector.sAspectRatio, 0.5625f) ||
+                Mathf.Approximately(IosCameraSelector.sAspectRatio, 0.5620609f))
         {
             bg_691X1229.SetActive(true);
         }
-        else if (Mathf.Approximately((float)IosCameraSelector.sAspectRatio, 0.625f))
+        else if (Mathf.Approximately(IosCameraSelector.sAspectRatio, 0.625f))
         {
             bg_768X1024.SetActive(true);
         }
-        else if (Mathf.Approximately((float)IosCameraSelector.sAspectRatio, 0.5859375f))
+        else if (Mathf.Approximately(IosCameraSelector.sAspectRatio, 0.5859375f))
         {
             bg_640X960.SetActive(true);
         }
-        else if (Mathf.Approximately((float)IosCameraSelector.sAspectRatio, 0.6f))
+        else if (Mathf.Approximately(IosCameraSelector.sAspectRatio, 0.6f))
         {
             bg_640X960.SetActive(true);
         }
