@@ -30,15 +30,15 @@ public class DebugDisplay : MonoBehaviour {
 	/// only drops the oldest name.
 	/// </summary>
 	void OnNextChunk(ErChunkData chunkData) {
-		string withoutPreviousNumber = text;
-		int col = withoutPreviousNumber.IndexOf(":");
-        if (col != -1 && (col + 1) < withoutPreviousNumber.Length)
+		string withoutPreviousName = text;
+		int col = withoutPreviousName.IndexOf(":");
+        if (col != -1 && (col + 1) < withoutPreviousName.Length)
         {
-			withoutPreviousNumber = withoutPreviousNumber.Substring(col+1);
+			withoutPreviousName = withoutPreviousName.Substring(col+1);
 		}
         if (chunkData != null)
-            withoutPreviousNumber = withoutPreviousNumber + chunkData.name + ":";
-        text = withoutPreviousNumber;
+            withoutPreviousName = withoutPreviousName + chunkData.name + ":";
+        text = withoutPreviousName;
 	}
 
     void OnGUI()

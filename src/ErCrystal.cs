@@ -73,7 +73,7 @@ public class ErCrystal : MonoBehaviour
 			var amt			= (float)amount;
 			// Fractional results truncate toward zero, so amount 1 with a multiplier of 2.5 gives
 			// 2 gems.
-			var gemeplus = (int)(amt * mPlayer.GetGemMultiplier());
+			var gemsAdded = (int)(amt * mPlayer.GetGemMultiplier());
 			
 			if (null != User.sInstance)
 			{			
@@ -89,7 +89,7 @@ public class ErCrystal : MonoBehaviour
 					mPlayer.CrownVfx();
 					User.sInstance.GetGameStats().IncrementRubies(1);
 				}
-				User.sInstance.GetGameStats().IncrementGems(gemeplus);
+				User.sInstance.GetGameStats().IncrementGems(gemsAdded);
 			}
 						
 			// Clearing the player stops Update from collecting this object a second time in the
@@ -135,7 +135,7 @@ public class ErCrystal : MonoBehaviour
 			// sqrMagnitude up to 4 collects.
 			if (mag <= (radius*radius))
 			{			
-				var gemeplus = (int)(amt * mPlayer.GetGemMultiplier());
+				var gemsAdded = (int)(amt * mPlayer.GetGemMultiplier());
 			
 				if (null != User.sInstance)
 				{			
@@ -149,7 +149,7 @@ public class ErCrystal : MonoBehaviour
 						mPlayer.CrownVfx();
 						User.sInstance.GetGameStats().IncrementRubies(1);
 					}
-					User.sInstance.GetGameStats().IncrementGems(gemeplus);
+					User.sInstance.GetGameStats().IncrementGems(gemsAdded);
 				}
 				
 				mPlayer = null;
@@ -186,7 +186,7 @@ public class ErCrystal : MonoBehaviour
 			else
 			{
 				
-				var onceEnableTime = false;
+				var isInPlayerBand = false;
 				
 				// The gem only spins and becomes attractable when it sits in the same height band
 				// as the runner: above the ceiling, between -2 and the ceiling, or below -2.
@@ -194,25 +194,25 @@ public class ErCrystal : MonoBehaviour
 				{
 					if (transform.position.y >= mPlayer.ceiling)
 					{
-						onceEnableTime = true;
+						isInPlayerBand = true;
 					}
 				}
 				else if (mPlayer.transform.position.y >= -2.0f)
 				{
 					if (transform.position.y >= -2.0f && transform.position.y < mPlayer.ceiling)
 					{
-						onceEnableTime = true;
+						isInPlayerBand = true;
 					}
 				}
 				else
 				{
 					if (transform.position.y < -2.0f)
 					{
-						onceEnableTime = true;
+						isInPlayerBand = true;
 					}
 				}
 				
-				if (onceEnableTime)
+				if (isInPlayerBand)
 				{
 					transform.Rotate(Vector3.up, rotateSpeed);
 					

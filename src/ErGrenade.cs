@@ -127,7 +127,7 @@ public class ErGrenade : MonoBehaviour
 			So.und.playSound(throwSound);
 		}
 		
-		float playerSpeed =	 playerController.GetRunSpeed() + throwSpeed;
+		float grenadeSpeed =	 playerController.GetRunSpeed() + throwSpeed;
 		
 		Vector3 worldZ;
 		worldZ = Vector3.zero;
@@ -141,7 +141,7 @@ public class ErGrenade : MonoBehaviour
 		
 		rigidbody.velocity = worldZ;
 		
-		rigidbody.velocity *= playerSpeed;
+		rigidbody.velocity *= grenadeSpeed;
 		
 		mStartPos = transform.position;
 		

@@ -205,14 +205,14 @@ public class GuiPaused : UiScreen
             break;
         // Ends the Run analytics event with the run's stats, flagged as a restart.
         case "restart":
-            Dictionary<string, string> yearClasses = new Dictionary<string, string>();
-            yearClasses["ammoUsed"] = User.sInstance.GetGameStats().GetShotsFired().ToString();
-            yearClasses["coinsEarned"] = User.sInstance.GetGameStats().GetGems().ToString();
-            yearClasses["zombiesKilled"] = User.sInstance.GetGameStats().GetInsects().ToString();
-            yearClasses["characterId"] = User.sInstance.GetCharacterId().ToString();
-            yearClasses["continues"] = User.sInstance.GetGameStats().GetMedpacks().ToString();
-            yearClasses["isRestart"] = "true";
-            FlurryAnalytics.sInstance.EndEvent ("Run", yearClasses);
+            Dictionary<string, string> runParams = new Dictionary<string, string>();
+            runParams["ammoUsed"] = User.sInstance.GetGameStats().GetShotsFired().ToString();
+            runParams["coinsEarned"] = User.sInstance.GetGameStats().GetGems().ToString();
+            runParams["zombiesKilled"] = User.sInstance.GetGameStats().GetInsects().ToString();
+            runParams["characterId"] = User.sInstance.GetCharacterId().ToString();
+            runParams["continues"] = User.sInstance.GetGameStats().GetMedpacks().ToString();
+            runParams["isRestart"] = "true";
+            FlurryAnalytics.sInstance.EndEvent ("Run", runParams);
 			
 			
             FlurryAnalytics.sInstance.TrackEvent(this.name + ":Click-Play", false);

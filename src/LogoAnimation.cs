@@ -27,9 +27,9 @@ public class LogoAnimation : MonoBehaviour {
             imgWidth = 1024.0f;
         }
 
-        float floatyCopy = -Screen.height / 2;
+        float copyY = -Screen.height / 2;
 
-        copy.pixelInset = new Rect(-imgWidth / 2.0f, floatyCopy, imgWidth, imgHeight);
+        copy.pixelInset = new Rect(-imgWidth / 2.0f, copyY, imgWidth, imgHeight);
         logo.pixelInset = new Rect(-imgWidth / 2.0f, -imgWidth / 2.0f, imgWidth, imgWidth);
         transformRig.SetActive(false);
         Invoke("Logo0Fadeout", 2.0f);

@@ -36,8 +36,8 @@ public class UiCoinShopPress : MonoBehaviour {
 	/// <summary>
 	/// Receives a cash or gem amount, depending on isCash.
 	/// </summary>
-	private void OnChanged(int gems) {
-		coinsTxt.text = gems.ToString();
+	private void OnChanged(int amount) {
+		coinsTxt.text = amount.ToString();
 	}
 	
 	void OnMouseDown(){

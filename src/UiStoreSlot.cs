@@ -54,7 +54,7 @@ public class UiStoreSlot : MonoBehaviour
 		
 		int upgrade = 0;
 		
-		bool isUpgrade = true, isInventory = false, isNoUpgrade = false;
+		bool isUpgrade = true, isInventory = false, isUnlocked = false;
 		
 		// For kSingleUse and kCharacter items, upgrade stays 0, so their price is always taken
 		// from index 0 of the cost arrays.
@@ -85,7 +85,7 @@ public class UiStoreSlot : MonoBehaviour
 			}
 			// A kCharacter item counts as owned once its count is positive, and then both prices
 			// show "Unlocked".
-			isNoUpgrade = User.sInstance.GetItemCount(mItem.name) > 0;
+			isUnlocked = User.sInstance.GetItemCount(mItem.name) > 0;
 			inventoryCount.gameObject.SetActive(false);
 		}
 		
@@ -106,7 +106,7 @@ public class UiStoreSlot : MonoBehaviour
 			// Coin prices are checked against GetGems, so the "coins" in this UI are the gem
 			// balance.
 			bool canAfford = (currentPrice<=User.sInstance.GetGems());
-			if (canAfford && isUpgrade && !isNoUpgrade) {
+			if (canAfford && isUpgrade && !isUnlocked) {
 				priceCoins.gameObject.SetActive(true);
 				priceCoins.text = currentPrice.ToString();
 				buyCoinsButton.collider.enabled = true;
@@ -116,7 +116,7 @@ public class UiStoreSlot : MonoBehaviour
 				buyCoinsButton.GetComponent<UiStoreSlotBuyPress>().uiButtonName = "buy_coins";
 				coinIcon.SetActive(true);
 			}
-			else if (isNoUpgrade) {
+			else if (isUnlocked) {
 				priceCoins.gameObject.SetActive(true);
 				priceCoins.text = "Unlocked";
 				coinIcon.SetActive(false);
@@ -153,7 +153,7 @@ public class UiStoreSlot : MonoBehaviour
 		else {
 			buyCashButton.SetActive(true);
 			bool canAfford = (currentPrice<=User.sInstance.GetCash());
-			if (canAfford && isUpgrade && !isNoUpgrade) {
+			if (canAfford && isUpgrade && !isUnlocked) {
 				priceCash.gameObject.SetActive(true);
 				priceCash.text = currentPrice.ToString();
 				buyCashButton.collider.enabled = true;
@@ -161,7 +161,7 @@ public class UiStoreSlot : MonoBehaviour
 				buyCashButton.GetComponent<UiStoreSlotBuyPress>().uiButtonName = "buy_cash";
 				cashIcon.SetActive(true);
 			}
-			else if (isNoUpgrade) {
+			else if (isUnlocked) {
 				priceCash.gameObject.SetActive(true);
 				priceCash.text = "Unlocked";
 				cashIcon.SetActive(false);

@@ -383,12 +383,12 @@ public class Ui_in_game : MonoBehaviour
 		public void ZombieMeterVfx()
 	{
 			
-		foreach(ErExplosion go in mZombieMeterVfx)
+		foreach(ErExplosion vfx in mZombieMeterVfx)
 		{
-		  if(go.GetPtxSystem()==null || go.GetPtxSystem().isStopped)
+		  if(vfx.GetPtxSystem()==null || vfx.GetPtxSystem().isStopped)
 		  {	
-			go.transform.position = meterVfxLocation;
-			go.Explode();
+			vfx.transform.position = meterVfxLocation;
+			vfx.Explode();
 			break;
 		  }
 		}
