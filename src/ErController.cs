@@ -585,7 +585,7 @@ public class ErController : MonoBehaviour
 		// Until the first tutorial has been seen, a crash leads to the results screen after 3 s.
 		if(PlayerPrefs.GetInt("saw_tutorial1")!=1)
 		{
-       		Invoke("Fail", 3);
+       		Invoke("Fail", delayFail);
 		}
 
         // Without a UiManager (a scene run on its own) the chunks are destroyed and the level
@@ -989,7 +989,7 @@ public class ErController : MonoBehaviour
         if (mIsRunning == false)
         {
             mVelocityZ = 0;
-            // sTimeScale at 0 freezes every time-scaled step; the flight climb at 365 uses raw
+            // sTimeScale at 0 freezes every time-scaled step; the flight climb uses raw
             // deltaTime, but FixedUpdate runs nothing while not running.
             sTimeScale = 0.0f;
         }
@@ -1730,7 +1730,6 @@ public class ErController : MonoBehaviour
             int lAmmoCount = User.sInstance ? User.sInstance.GetItemCount("Grenade") : 1;
             if (lAmmoCount > 0)
             {
-                int lIndex = 0;
                 // A kinematic rigidbody marks a grenade in the pool as free. If all grenadeCount
                 // are in flight the tap does nothing and takes no ammo.
                 foreach (GameObject grenade in mGrenades)
@@ -1761,7 +1760,6 @@ public class ErController : MonoBehaviour
                         ShotgunVfx();
                         break;
                     }
-                    ++lIndex;
                 }
             }
             else
