@@ -99,8 +99,6 @@ static class Menu
 
 public class MenuTests
 {
-    // ---- one test per job ----------------------------------------------------------------
-
     [Fact]
     public void LogoIntroThenTitleThenHomeWithOptionsButton()
     {
@@ -531,8 +529,6 @@ public class MenuTests
         Assert.Empty(Host.guiLabels);
         Menu.NoScriptErrors();
     }
-
-    // ---- rules the jobs rest on -------------------------------------------------------------
 
     [Theory]
     [InlineData(1000, true)]

@@ -370,7 +370,7 @@ public class RunTests
     [Fact]
     public void AHeadOnCrashInTheTutorialGoesToTheResultsAfterThreeSeconds()
     {
-        ErController player = Play(sawTutorial: false);
+        Play(sawTutorial: false);
         WaitCrash();
         Assert.InRange(Stats.GetDistance(), 295, 300);
         Host.Run(3.4f);
@@ -418,7 +418,7 @@ public class RunTests
     [Fact]
     public void NoOrTheEndOfTheCountdownEndsTheRun()
     {
-        ErController player = Play();
+        Play();
         User.sInstance.SetItemCount("Medpack", 3);
         WaitCrash();
         Host.Run(1.6f);

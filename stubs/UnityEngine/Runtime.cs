@@ -688,28 +688,28 @@ namespace UnityEngine
                     sCoroutines.Remove(c);
                     continue;
                 }
-                bool go;
+                bool ready;
                 if (endOfFrame)
                 {
-                    go = c.mWaitKind == 2 && c.mWaitFrame <= sFrameCount;
+                    ready = c.mWaitKind == 2 && c.mWaitFrame <= sFrameCount;
                 }
                 else if (c.mWaitKind == 0)
                 {
-                    go = sFrameCount > c.mWaitFrame;
+                    ready = sFrameCount > c.mWaitFrame;
                 }
                 else if (c.mWaitKind == 1)
                 {
-                    go = Time.time >= c.mWaitUntil;
+                    ready = Time.time >= c.mWaitUntil;
                 }
                 else if (c.mWaitKind == 3)
                 {
-                    go = c.mWaitFor == null || c.mWaitFor.mDone;
+                    ready = c.mWaitFor == null || c.mWaitFor.mDone;
                 }
                 else
                 {
-                    go = false;
+                    ready = false;
                 }
-                if (go)
+                if (ready)
                 {
                     Resume(c);
                     if (c.mDone)
