@@ -16,8 +16,7 @@ static class Menu
     public static void Home(string prefs = null)
     {
         Prefs = prefs ?? Game.NewPrefsFile();
-        Game.Launch(Prefs);
-        Game.RunUntil(() => HostView.Targets("GuiTitle").Count > 0, 15);
+        Game.ToTitle(Prefs);
         Game.Tap("GuiTitle");
         Game.RunUntil(() => HostView.Targets("stats").Count > 0, 3);
     }

@@ -45,10 +45,9 @@ public class RunTests
 
     static void Home(string prefs)
     {
-        Game.Launch(prefs);
+        Game.ToTitle(prefs);
         sChunks.Clear();
         ErChunkManager.onNextChunk += data => sChunks.Add(data.name);
-        Game.RunUntil(() => HostView.Targets("GuiTitle").Count > 0, 15);
         Game.Tap("GuiTitle");
         Game.RunUntil(() => HostView.Targets("play").Count > 0, 3);
     }
@@ -78,13 +77,10 @@ public class RunTests
         }
     }
 
+    // The example's touch (a tap on the screen and 0.2 s).
     static void Touch()
     {
-        Vector2 center = new Vector2(Screen.width / 2, Screen.height / 2);
-        Host.SetMouse(center, true);
-        Host.Frame();
-        Host.SetMouse(center, false);
-        Host.Frame();
+        Program.Execute("touch");
     }
 
     static float X
