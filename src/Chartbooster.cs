@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using System.Collections.Generic;
 using Prime31;
 
 public class Chartbooster : MonoBehaviour
